@@ -1,0 +1,182 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Diagnostics;
+using Net.PelriNex.Studio.Common;
+using System.Windows.Ink;
+using Net.PelriNex.Studio.ActionObjects;
+using System.Windows.Markup;
+using System.Xml;
+using System.IO;
+using Net.PelriNex.Studio.Container.Model;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media.Converters;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using Animaton;
+
+namespace Net.PelriNex.Studio.Container.Controller
+{
+    class ProjectFileOpenDialogAction : CodeAction
+    {
+
+        MovieParameters mv;
+        public ProjectFileOpenDialogAction(MainWindow window)
+        {
+            mainWindow = window;
+        }
+        protected override void doExecute()
+        {
+            try
+            {
+            Debug.WriteLine("Project Open File Dialog Action");
+
+            Microsoft.Win32.FileDialog filedialog = new Microsoft.Win32.OpenFileDialog();
+            filedialog.Filter = "Project Files (*.ccprj)|*.ccprj";
+
+            bool? result = filedialog.ShowDialog();
+
+            if (result == true)
+            {
+                
+
+                string filename = filedialog.FileName;
+
+
+
+                string fn = filename;
+                FileStream fs = System.IO.File.Open(fn, FileMode.Open);
+                mainWindow.AnimmationTree.Clear();
+                XmlReader mReader = XmlReader.Create(fs);
+                AnimatableObject animatable = null;
+                while (mReader.Read())
+                {
+                    if (mReader.Name == "MovieParameters")
+                    {
+
+                        string m = mReader.ReadOuterXml();
+                        mv = (MovieParameters)XamlReader.Parse(m);
+                        mainWindow.uniqueID = mv.UniqueIDCounter;
+                        mainWindow.framerate = mv.FrameRate;
+                        mainWindow.backgroundImageSrc = mv.ImageSrc;
+                        mainWindow.backgroundBrush = mv.BackgroundBrush;
+                        mainWindow.GridSize = mv.GridSize;
+                        mainWindow.m_displayGrid = mv.DisplayGrid;
+                        mainWindow.m_snapToGrid = mv.SnapToGrid;
+                        mainWindow.CanvasPage.Width = (double)mv.MovieWidth;
+                        mainWindow.CanvasPage.Height = (double)mv.MovieHeight;
+
+                        if (mainWindow.m_displayGrid == 1)
+                        {
+                            mainWindow.displayGrid.IsChecked = true;
+
+                        }
+                        else
+                        {
+                            mainWindow.displayGrid.IsChecked = false;
+
+
+                        }
+
+                        if (mainWindow.m_displayGrid == 0)
+                        {
+                            mainWindow.GridSizeCombo.IsEnabled = false;
+
+                        }
+                        else
+                        {
+                            mainWindow.GridSizeCombo.IsEnabled = true;
+
+
+                        }
+
+                        if (mainWindow.m_snapToGrid == 1)
+                        {
+                            mainWindow.snapToGrid.IsChecked = true;
+                        }
+                        else
+                        {
+                            mainWindow.snapToGrid.IsChecked = false;
+                        }
+                        mainWindow.m_snapSize = mainWindow.GridSize + 5;
+                        mainWindow.GridSizeCombo.SelectedIndex = mainWindow.GridSize;
+
+                        
+
+                    }
+                    else if (mReader.Name == "Canvas")
+                    {
+
+
+                        string m = mReader.ReadOuterXml();
+
+                        mainWindow.CanvasPage = (Canvas)XamlReader.Parse(m);
+                        Debug.WriteLine(mainWindow.CanvasPage.Children.Count);
+                        mainWindow.fixedPage.Children.Clear();
+                        mainWindow.CanvasPage.Background = new SolidColorBrush(Colors.Transparent);
+                        mainWindow.BorderGridlines = new Border();
+                        mainWindow.fixedPage.Children.Add(mainWindow.BorderGridlines);
+                        mainWindow.BorderGridlines.Child = mainWindow.CanvasPage;
+
+                        DisplayGridAction displaygrid = new DisplayGridAction(mainWindow);
+                        displaygrid.Execute();
+                        mainWindow.project.Header = filename;
+                        mainWindow.projectcanvas.Header = "Canvas (" + mainWindow.CanvasPage.Width.ToString() + "," + mainWindow.CanvasPage.Height.ToString() + ")";
+                        foreach (UIElement element in mainWindow.CanvasPage.Children)
+                        {
+                            mainWindow.addTreeItem(element);
+                        }
+                        mainWindow.projectcanvas.IsSelected = true;
+                        mainWindow.selectedObject = null;
+                        if (mv != null)
+                        {
+                            mainWindow.CanvasPage.Width = (double)mv.MovieWidth;
+                            mainWindow.CanvasPage.Height = (double)mv.MovieHeight;
+
+                            mainWindow.fixedPage.Width = (double)mv.MovieWidth;
+                            mainWindow.fixedPage.Height = (double)mv.MovieHeight;
+                           
+                        }
+                        
+                    }
+                    else if (mReader.Name == "AnimatableObject")
+                    {
+
+                        string m = mReader.ReadOuterXml();
+                        AnimatableObject animatableObject = (AnimatableObject)XamlReader.Parse(m);
+                        animatableObject._element = mainWindow.RefreshElement(animatableObject);
+                        mainWindow.AnimmationTree.Add(animatableObject);
+                        animatable = animatableObject;
+                        mainWindow.isMovieDirty = 1;
+                    }
+                    else if (mReader.Name == "Effects")
+                    {
+
+                        string m = mReader.ReadOuterXml();
+                        Effects effects = (Effects)XamlReader.Parse(m);
+                        if (animatable != null)
+                        {
+                            animatable._effectsList.Add(effects);
+                            mainWindow.addTreeEffects(animatable._refString, effects, effects._refString);
+                        }
+
+                    }
+
+                }
+
+                mReader.Close();
+                fs.Close();
+
+
+            }
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show("Error in loading File : " + e.Message.ToString());
+            }
+        }
+
+    }
+}

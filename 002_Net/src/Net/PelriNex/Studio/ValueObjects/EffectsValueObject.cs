@@ -1,0 +1,10 @@
+namespace Net.PelriNex.Studio.ValueObjects
+{
+    public class EffectsValueObject
+    {
+        public EffectsValueObject()
+        {
+        }
+
+    }
+}
