@@ -220,9 +220,10 @@ namespace Animaton
         //So xml must be parsed manually
         public UIElement DuplicateElement(UIElement objectitem, string _type)
         {
-            // Copies what the player lays out or animates: position, z-order, size, opacity and
-            // colours. Brush and image source objects are assigned by reference, so copy and
-            // source share them. The colour effects assign new brushes rather than changing these.
+            // Copies what the player lays out or animates: position, z-order, size, opacity,
+            // colours and outline thickness. Brush and image source objects are assigned by
+            // reference, so copy and source share them. The colour effects assign new brushes
+            // rather than changing these.
             if (_type == "TextBlock")
             {
                 TextBlock anew = new TextBlock();
@@ -266,6 +267,7 @@ namespace Animaton
                     arect.Stretch = Stretch.Fill;
                     arect.Fill = ((Rectangle)objectitem).Fill;
                     arect.Stroke = ((Rectangle)objectitem).Stroke;
+                    arect.StrokeThickness = ((Rectangle)objectitem).StrokeThickness;
                     Canvas.SetLeft(arect, Canvas.GetLeft(objectitem));
                     Canvas.SetTop(arect, Canvas.GetTop(objectitem));
                     Canvas.SetZIndex(arect, Canvas.GetZIndex(objectitem));
@@ -280,6 +282,7 @@ namespace Animaton
                     aellipse.Stretch = Stretch.Fill;
                     aellipse.Fill = ((Ellipse)objectitem).Fill;
                     aellipse.Stroke = ((Ellipse)objectitem).Stroke;
+                    aellipse.StrokeThickness = ((Ellipse)objectitem).StrokeThickness;
                     Canvas.SetLeft(aellipse, Canvas.GetLeft(objectitem));
                     Canvas.SetTop(aellipse, Canvas.GetTop(objectitem));
                     Canvas.SetZIndex(aellipse, Canvas.GetZIndex(objectitem));
