@@ -119,6 +119,12 @@ namespace System.Windows.Elements
             box.SetBinding(NumericBox.ValueProperty, binding);
         }
 
+        private void ChannelSelectionChangedHandler(object sender, SelectionChangedEventArgs e)
+        {
+            // The selected channel becomes the one the palette and the bar show.
+            ActiveChannel = (ColorChannel)((ListBox)sender).SelectedValue;
+        }
+
         private void OKButtonHandler(object sender, RoutedEventArgs e)
         {
             // Setting DialogResult closes a dialog shown with ShowDialog and makes it return true.

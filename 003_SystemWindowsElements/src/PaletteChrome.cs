@@ -109,8 +109,8 @@ namespace System.Windows.Elements {
             this.palettePixels = new Byte[paletteHeight * paletteStride];
             this.colorMixerPalette = new WriteableBitmap(paletteWidth, paletteHeight, dpiX, dpiY, PixelFormats.Bgra32, null);
 
-            // Invalidating Mixer runs its changed callback, which repaints the new bitmap.
-            this.InvalidateProperty(MixerProperty);
+            // The new bitmap is blank until it is painted from the current Mixer.
+            this.InvalidatePalette();
         }
 
         public void InvalidatePalette() {
