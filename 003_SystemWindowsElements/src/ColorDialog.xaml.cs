@@ -344,7 +344,7 @@ namespace System.Windows.Elements
         /// CurrentColor is the color the dialog started with. Color is the live selection, which
         /// the caller reads after OK.
         /// </summary>
-        public System.Windows.Media.Color CurrentColor { get { return currentColor; } }
+        public System.Windows.Media.Color CurrentColor { get { return currentColor; } set { currentColor = value; } }
         public System.Windows.Media.Color Color { get { return colorPicker.Color.ToColor(); } }
 
         private static readonly
@@ -355,7 +355,7 @@ namespace System.Windows.Elements
             set { SetValue(ActiveChannelProperty, value); }
         }
 
-        private readonly System.Windows.Media.Color currentColor;
+        private System.Windows.Media.Color currentColor;
 
         #endregion
     }

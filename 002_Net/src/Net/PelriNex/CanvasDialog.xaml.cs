@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using Net.PelriNex.Studio.Container.Controller;
 using Net.PelriNex.Studio.Container.View;
 using System.Windows.Controls.Primitives;
-using Microsoft.Samples.CustomControls;
+using System.Windows.Elements;
 using System.Windows.Media;
 using System.Windows.Ink;
 
@@ -164,7 +164,7 @@ namespace Net.PelriNex
 
         private void button3_Click(object sender, RoutedEventArgs e)
         {
-            ColorPickerDialog dialog = new ColorPickerDialog();
+            ColorDialog dialog = new ColorDialog();
             dialog.Owner = this;
             dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             bool? result = dialog.ShowDialog();
@@ -172,7 +172,7 @@ namespace Net.PelriNex
             // changes the swatch.
             if (result.HasValue && result.Value)
             {
-                this.backgroundColorRectangle.Fill = new SolidColorBrush(dialog.SelectedColor);
+                this.backgroundColorRectangle.Fill = new SolidColorBrush(dialog.Color);
             }
 
         }

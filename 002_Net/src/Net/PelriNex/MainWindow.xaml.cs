@@ -14,7 +14,7 @@ using System.Windows.Shapes;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Microsoft.Samples.CustomControls;
+using System.Windows.Elements;
 using Microsoft.Win32;
 using Microsoft.Windows.Controls.Ribbon;
 using Net.PelriNex.Studio.Common;
@@ -1711,9 +1711,9 @@ namespace Net.PelriNex {
         private void Color_Click(object sender, RoutedEventArgs e) {
             // The picker starts from _originalcolor, and the choice is kept in _newcolor. Only
             // _newcolor goes into the effect's parameters.
-            ColorPickerDialog cpd = new ColorPickerDialog();
+            ColorDialog cpd = new ColorDialog();
             cpd.Topmost = true;
-            cpd.StartingColor = _originalcolor;
+            cpd.CurrentColor = _originalcolor;
 
 
             cpd.Owner = this;
@@ -1721,7 +1721,7 @@ namespace Net.PelriNex {
             bool? result = cpd.ShowDialog();
 
             if (result == true) {
-                _newcolor = cpd.SelectedColor;
+                _newcolor = cpd.Color;
             }
         }
 
@@ -2568,18 +2568,18 @@ namespace Net.PelriNex {
         /// opaque. The Fill must therefore be a solid brush.
         /// </summary>
         private void ObjectPropertiesCommand(object senderobj, ExecutedRoutedEventArgs e) {
-            ColorPickerDialog cpd = new ColorPickerDialog();
+            ColorDialog cpd = new ColorDialog();
 
             if (selectedObject != null) {
                 if (selectedObject.GetType().ToString() == "System.Windows.Shapes.Rectangle" ||
                     selectedObject.GetType().ToString() == "System.Windows.Shapes.Ellipse") {
                     string s = String.Format("#{0}", ((Shape)(selectedObject)).Fill.ToString().Substring(3));
-                    cpd.StartingColor = (Color)ColorConverter.ConvertFromString(s);
+                    cpd.CurrentColor = (Color)ColorConverter.ConvertFromString(s);
                 } else {
-                    cpd.StartingColor = Colors.Black;
+                    cpd.CurrentColor = Colors.Black;
                 }
             } else {
-                cpd.StartingColor = Colors.Black;
+                cpd.CurrentColor = Colors.Black;
             }
             cpd.Owner = this;
             cpd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -2592,7 +2592,7 @@ namespace Net.PelriNex {
                 if (selectedObject != null) {
                     if (selectedObject.GetType().ToString() == "System.Windows.Shapes.Rectangle" ||
                         selectedObject.GetType().ToString() == "System.Windows.Shapes.Ellipse") {
-                        ((Shape)(selectedObject)).Fill = new SolidColorBrush(cpd.SelectedColor);
+                        ((Shape)(selectedObject)).Fill = new SolidColorBrush(cpd.Color);
                     }
                 }
             }
@@ -2881,15 +2881,15 @@ namespace Net.PelriNex {
         }
 
         private void TextColorCommand(object senderobj, ExecutedRoutedEventArgs e) {
-            ColorPickerDialog cpd = new ColorPickerDialog();
+            ColorDialog cpd = new ColorDialog();
             
             if (selectedObject != null && selectedObject.GetType().ToString() == "Net.PelriNex.Studio.ValueObjects.TextBoxObject") {
                 // This uses the same "#AARRGGBB" trimming as the fill colour, so the Foreground
                 // must be a solid brush. The alpha is dropped.
                 string s = String.Format("#{0}", ((TextBoxObject)(selectedObject)).Foreground.ToString().Substring(3));
-                cpd.StartingColor = (Color)ColorConverter.ConvertFromString(s);
+                cpd.CurrentColor = (Color)ColorConverter.ConvertFromString(s);
             } else {
-                cpd.StartingColor = Colors.Black;
+                cpd.CurrentColor = Colors.Black;
             }
             cpd.Owner = this;
             cpd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -2900,7 +2900,7 @@ namespace Net.PelriNex {
                 isMovieDirty = 1;
 
                 if (selectedObject != null && selectedObject.GetType().ToString() == "Net.PelriNex.Studio.ValueObjects.TextBoxObject") {
-                    ((TextBoxObject)(selectedObject)).Foreground = new SolidColorBrush(cpd.SelectedColor);
+                    ((TextBoxObject)(selectedObject)).Foreground = new SolidColorBrush(cpd.Color);
                 }
             }
         }
@@ -3180,22 +3180,22 @@ namespace Net.PelriNex {
 
         // this is for SHAPE outline
         private void OutlineCommand(object sender, ExecutedRoutedEventArgs e) {
-            ColorPickerDialog cpd = new ColorPickerDialog();
+            ColorDialog cpd = new ColorDialog();
 
             if (selectedObject != null) {
                 if (selectedObject.GetType().ToString() == "System.Windows.Shapes.Rectangle" ||
                     selectedObject.GetType().ToString() == "System.Windows.Shapes.Ellipse") {
                     if (((Shape)(selectedObject)).Stroke != null) {
                         string s = String.Format("#{0}", ((Shape)(selectedObject)).Stroke.ToString().Substring(3));
-                        cpd.StartingColor = (Color)ColorConverter.ConvertFromString(s);
+                        cpd.CurrentColor = (Color)ColorConverter.ConvertFromString(s);
                     } else {
-                        cpd.StartingColor = Colors.Black;
+                        cpd.CurrentColor = Colors.Black;
                     }
                 } else {
-                    cpd.StartingColor = Colors.Black;
+                    cpd.CurrentColor = Colors.Black;
                 }
             } else {
-                cpd.StartingColor = Colors.Black;
+                cpd.CurrentColor = Colors.Black;
             }
             cpd.Owner = this;
             cpd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -3208,7 +3208,7 @@ namespace Net.PelriNex {
                 if (selectedObject != null) {
                     if (selectedObject.GetType().ToString() == "System.Windows.Shapes.Rectangle" ||
                         selectedObject.GetType().ToString() == "System.Windows.Shapes.Ellipse") {
-                        ((Shape)(selectedObject)).Stroke = new SolidColorBrush(cpd.SelectedColor);
+                        ((Shape)(selectedObject)).Stroke = new SolidColorBrush(cpd.Color);
                     }
                 }
             }

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Net.PelriNex.Studio.ValueObjects;
 using System.Windows.Media;
-using Microsoft.Samples.CustomControls;
+using System.Windows.Elements;
 
 namespace Net.PelriNex
 {
@@ -202,7 +202,7 @@ namespace Net.PelriNex
         /// </summary>
         private void button4_Click(object sender, RoutedEventArgs e)
         {
-            ColorPickerDialog dlg = new ColorPickerDialog();
+            ColorDialog dlg = new ColorDialog();
             if (mainWindow.selectedObject != null)
             {
                 if (mainWindow.selectedObject.GetType().ToString() == "System.Windows.Shapes.Rectangle" || mainWindow.selectedObject.GetType().ToString() == "System.Windows.Shapes.Ellipse")
@@ -212,21 +212,21 @@ namespace Net.PelriNex
                         //Generate our starting color
                         string CustomHex = string.Format("#{0}", ((System.Windows.Shapes.Shape)mainWindow.selectedObject).Stroke.ToString().Substring(3));
 
-                        dlg.StartingColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(CustomHex);
+                        dlg.CurrentColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(CustomHex);
                     }
                     else
                     {
-                        dlg.StartingColor = System.Windows.Media.Colors.Black;
+                        dlg.CurrentColor = System.Windows.Media.Colors.Black;
                     }
                 }
                 else
                 {
-                    dlg.StartingColor = System.Windows.Media.Colors.Black;
+                    dlg.CurrentColor = System.Windows.Media.Colors.Black;
                 }
             }
             else
             {
-                dlg.StartingColor = System.Windows.Media.Colors.Black;
+                dlg.CurrentColor = System.Windows.Media.Colors.Black;
             }
             dlg.Owner = this;
             dlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -237,7 +237,7 @@ namespace Net.PelriNex
             {
                 if (mainWindow.selectedObject.GetType().ToString() == "System.Windows.Shapes.Rectangle" || mainWindow.selectedObject.GetType().ToString() == "System.Windows.Shapes.Ellipse")
                 {
-                    this.strokeColorRectangle.Fill = new SolidColorBrush(dlg.SelectedColor);
+                    this.strokeColorRectangle.Fill = new SolidColorBrush(dlg.Color);
                 }
             }
         }

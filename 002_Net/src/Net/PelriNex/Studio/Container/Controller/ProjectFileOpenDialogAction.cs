@@ -10,7 +10,6 @@ using Net.PelriNex.Studio.ActionObjects;
 using System.Windows.Markup;
 using System.Xml;
 using System.IO;
-using Net.PelriNex.Studio.Container.Model;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Converters;
 using System.Windows.Media.Animation;

@@ -5,10 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 
-using Microsoft.Samples.CustomControls;
+using System.Windows.Elements;
 using System.Windows.Media;
 using Net.PelriNex.Studio.ValueObjects;
-using Net.PelriNex.Studio.Container.Utility;
 using Net.PelriNex.Studio;
 
 using Net.PelriNex.Studio.Container.View;
