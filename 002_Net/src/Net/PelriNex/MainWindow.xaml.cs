@@ -2638,8 +2638,10 @@ namespace Net.PelriNex {
             this.Bold.IsChecked = false;
             this.Italic.IsChecked = false;
             this.Underline.IsChecked = false;
+            updatingUI = 1;
             this.fontComboBox.Text = "Arial";
             this.fontSizeComboBox.Text = "24";
+            updatingUI = 0;
         }
 
         private void InsertImageCommand(object senderobj, ExecutedRoutedEventArgs e) {
@@ -3053,8 +3055,8 @@ namespace Net.PelriNex {
         }
 
         /// <summary>
-        /// When updatingUI is 1, the combo is being filled from the selected object, so writing the
-        /// value back is skipped. The dirty flags are set before that check.
+        /// When updatingUI is 1, the combo is being filled from the selected object or reset, so
+        /// writing the value back is skipped. The dirty flags are set before that check.
         /// </summary>
         private void fontComboBox_SelectionChanged(object senderobj, SelectionChangedEventArgs e) {
             if (selectedObject != null && selectedObject.GetType().ToString() == "Net.PelriNex.Studio.ValueObjects.TextBoxObject") {

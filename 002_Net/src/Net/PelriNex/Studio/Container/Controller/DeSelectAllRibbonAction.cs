@@ -30,8 +30,10 @@ namespace Net.PelriNex.Studio.Container.Controller
             mainWindow.Underline.IsChecked = false;
 
 
+            mainWindow.updatingUI = 1;
             mainWindow.fontComboBox.Text = "Arial";
             mainWindow.fontSizeComboBox.Text = "24";
+            mainWindow.updatingUI = 0;
 
             mainWindow.VectorButton.IsEnabled = true;
         }

@@ -51,8 +51,10 @@ namespace Net.PelriNex.Studio.Container.Controller
                         mainWindow.Underline.IsChecked = false;
 
                     // Font family and size are copied as text, e.g. a size of 12 shows as "12".
+                    mainWindow.updatingUI = 1;
                     mainWindow.fontComboBox.Text = ((TextBoxObject)mainWindow.selectedObject).FontFamily.ToString();
                     mainWindow.fontSizeComboBox.Text = ((TextBoxObject)mainWindow.selectedObject).FontSize.ToString();
+                    mainWindow.updatingUI = 0;
 
                 }
                 else if (mainWindow.selectedObject.GetType().ToString() == "Net.PelriNex.Studio.ValueObjects.ImageObject")
