@@ -141,11 +141,6 @@ namespace System.Windows
         public double Y { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
-
-        public override string ToString()
-        {
-            return X + "," + Y + "," + Width + "," + Height;
-        }
     }
 
     public struct FontWeight
@@ -182,17 +177,11 @@ namespace System.Windows
 
     public sealed class TextDecorationCollection
     {
-        internal string name;
-
-        public override string ToString()
-        {
-            return name;
-        }
     }
 
     public static class TextDecorations
     {
-        public static TextDecorationCollection Underline { get; } = new TextDecorationCollection { name = "Underline" };
+        public static TextDecorationCollection Underline { get; } = new TextDecorationCollection();
     }
 
     public enum TextAlignment

@@ -17,10 +17,6 @@ namespace System.Windows.Art {
             return ToHsv(ToRgb(color));
         }
 
-        internal static RgbColor ToRgb(IColor color) {
-            return color.Translate(ColorSpaces.Rgb);
-        }
-
         internal static HsvColor ToHsv(RgbColor rgb) {
             Double max = Math.Max(rgb.ScRed, Math.Max(rgb.ScGreen, rgb.ScBlue));
             Double min = Math.Min(rgb.ScRed, Math.Min(rgb.ScGreen, rgb.ScBlue));
