@@ -49,10 +49,8 @@ namespace System.Windows.Art {
             ColorSpace space = channel.Space;
             Double[] components = new Double[4];
             components[0] = this.values[ColorSpaces.Rgb.Alpha];
-            foreach (ColorChannel other in this.values.Keys) {
-                if (other.Space == space) {
-                    components[other.Index] = this.values[other];
-                }
+            foreach (ColorChannel other in space.Channels) {
+                components[other.Index] = this.values[other];
             }
             components[channel.Index] = value;
             this.Color = space.Compose(components);
@@ -64,8 +62,8 @@ namespace System.Windows.Art {
                 Double[] components = space.Components(value);
                 // A colour's own space defines all its channels; converted to HSV, a grey has no
                 // hue and black no saturation either.
-                Boolean own = IsOwnSpace(value, space);
-                foreach (ColorChannel channel in Channels(space)) {
+                Boolean own = space.Owns(value);
+                foreach (ColorChannel channel in space.Channels) {
                     Boolean undefined = !own && space == ColorSpaces.Hsv
                         && ((channel.Index == 1 && components[2] == 0) || (channel.Index != 3 && components[3] == 0));
                     if (!undefined || !this.values.ContainsKey(channel)) {
@@ -73,22 +71,6 @@ namespace System.Windows.Art {
                     }
                 }
             }
-        }
-
-        private static Boolean IsOwnSpace(IColor value, ColorSpace space) {
-            return (value is RgbColor && space == ColorSpaces.Rgb)
-                || (value is HsvColor && space == ColorSpaces.Hsv)
-                || (value is LabColor && space == ColorSpaces.Lab);
-        }
-
-        private static IEnumerable<ColorChannel> Channels(ColorSpace space) {
-            if (space == ColorSpaces.Rgb) {
-                return new[] { ColorSpaces.Rgb.Alpha, ColorSpaces.Rgb.Red, ColorSpaces.Rgb.Green, ColorSpaces.Rgb.Blue };
-            }
-            if (space == ColorSpaces.Hsv) {
-                return new[] { ColorSpaces.Hsv.Hue, ColorSpaces.Hsv.Saturation, ColorSpaces.Hsv.Value };
-            }
-            return new[] { ColorSpaces.Lab.Lightness, ColorSpaces.Lab.a, ColorSpaces.Lab.b };
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace System.Windows.Art {
     /// <summary>
@@ -11,6 +12,7 @@ namespace System.Windows.Art {
             this.Index = index;
             this.Name = name;
             this.ClassicScale = classicScale;
+            space.Channels.Add(this);
         }
 
         public String Name { get; private set; }
@@ -26,14 +28,28 @@ namespace System.Windows.Art {
 
     /// <summary>
     /// A colour space reads a colour's components (alpha first) and composes a colour from them.
+    /// Channels lists the space's own channels, in the order they are created.
     /// </summary>
     public abstract class ColorSpace {
+        internal readonly List<ColorChannel> Channels = new List<ColorChannel>();
+
         internal abstract Double[] Components(IColor color);
         internal abstract IColor Compose(Double[] components);
+
+        /// <summary>
+        /// Whether the colour is of this space's own type, so that all its channels are defined.
+        /// </summary>
+        internal virtual Boolean Owns(IColor color) {
+            return false;
+        }
     }
 
     public abstract class ColorSpace<T> : ColorSpace where T : class, IColor {
         internal abstract T From(RgbColor rgb);
+
+        internal override Boolean Owns(IColor color) {
+            return color is T;
+        }
     }
 
     public sealed class RgbColorSpace : ColorSpace<RgbColor> {
