@@ -1,5 +1,6 @@
 // Stands in for the ribbon control library: plain WPF controls under the ribbon's names, each
 // showing its RibbonCommand's caption and tooltip and running the command when clicked.
+using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -8,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 
@@ -81,6 +83,14 @@ namespace Microsoft.Windows.Controls.Ribbon
         public IList Tabs
         {
             get { return tabs.Items; }
+        }
+
+        // The XAML loader adds a tab before it sets the tab's ContextualTabGroupLabel, so the tabs
+        // are looked at once more when the ribbon has loaded.
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            UpdateContextualTabs();
         }
 
         // A contextual tab shows only while its group is active, in the group's colour.
@@ -221,7 +231,8 @@ namespace Microsoft.Windows.Controls.Ribbon
     }
 
     /// <summary>
-    /// A button that runs its command and drops its panel down below it while checked.
+    /// A button that runs its command and drops its panel down below it while checked, until an
+    /// entry of the panel is clicked.
     /// </summary>
     [ContentProperty("DropDown")]
     public class RibbonDropDownButton : ToggleButton
@@ -238,6 +249,14 @@ namespace Microsoft.Windows.Controls.Ribbon
             popup.PlacementTarget = this;
             popup.SetBinding(Popup.IsOpenProperty, new Binding("IsChecked") { Source = this, Mode = BindingMode.TwoWay });
             AddLogicalChild(popup);
+            // A click on an entry runs the entry's command, then closes the drop-down.
+            AddHandler(CommandManager.ExecutedEvent, new ExecutedRoutedEventHandler((sender, e) =>
+            {
+                if (e.OriginalSource != this)
+                {
+                    IsChecked = false;
+                }
+            }), true);
         }
 
         public UIElement DropDown

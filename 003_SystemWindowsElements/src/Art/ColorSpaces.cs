@@ -20,10 +20,6 @@ namespace System.Windows.Art {
         internal ColorSpace Space { get; private set; }
         internal Int32 Index { get; private set; }
         internal Double ClassicScale { get; private set; }
-
-        public override String ToString() {
-            return this.Name;
-        }
     }
 
     /// <summary>
