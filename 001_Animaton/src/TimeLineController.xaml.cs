@@ -98,7 +98,8 @@ namespace Animaton
         /// <summary>
         /// Sets the stage size and clip, creates and starts the tick timer, and fills
         /// _initialChildren from the source chosen by Start. _endTime is computed last because it
-        /// reads the filled tree. Each call creates a new timer.
+        /// reads the filled tree. Each call creates a new timer and stops the one an earlier call
+        /// made.
         /// </summary>
         public void InitializeParameters()
         {
@@ -113,7 +114,12 @@ namespace Animaton
             mainClipper.Rect = myrect;
 
             // The timer starts with no Tick handler. Frames advance only once Start or Play
-            // attaches RenderFrame.
+            // attaches RenderFrame. A timer from an earlier Start is stopped first, so frames
+            // advance once per tick and Stop detaches the only handler.
+            if (dispatchtimer != null)
+            {
+                dispatchtimer.Stop();
+            }
             dispatchtimer = new DispatcherTimer();
             dispatchtimer.Interval = new TimeSpan(0, 0, 0, 0, _timerinc);
             dispatchtimer.Start();
@@ -300,9 +306,8 @@ namespace Animaton
         //Loads the animation from the Animaton.xml application resource
         public void InitializeParameters_TranslateFromXML()
         {
-            // Any exception from here on ends loading. Objects read so far stay in
-            // _initialChildren, and the message is kept only in a local. _numInitialChildren is
-            // set only when the read completes.
+            // Any exception from here on ends loading and is thrown on to the application, which
+            // reports it to the page. _numInitialChildren is set only when the read completes.
             try
             {
                 Uri animatonUri = new Uri("Animaton.xml", UriKind.Relative);
@@ -312,14 +317,16 @@ namespace Animaton
 
                 if (fileuriinfo != null)
                 {
-                    Stream fileuristream = Application.GetResourceStream(animatonUri).Stream;
+                    // The stream and the reader are closed when this block ends, whether or not
+                    // the read completes.
+                    using Stream fileuristream = fileuriinfo.Stream;
 
 
 
 
                     _initialChildren.Clear();
 
-                    XmlReader reader = XmlReader.Create(fileuristream);
+                    using XmlReader reader = XmlReader.Create(fileuristream);
                     AnimatableObject ao = null;
                     TextBlock currentTextBlock = null;
                     while (reader.Read())
@@ -892,6 +899,7 @@ namespace Animaton
             catch (Exception exc)
             {
                 string s = exc.Message;
+                throw;
             }
 
         } /* end TimeLineController :: InitializeParameters_TranslateFromXML method */
@@ -1842,12 +1850,12 @@ namespace Animaton
                             }
                         }
                     }
-                    else if ((_currentTime < effects.startTime) && (j == 0))//checked
+                    else if ((_currentTime <= effects.startTime) && (j == 0))//checked
                     {
                         // Before the first effect starts, a FadeIn object is held at opacity 0 so
                         // it does not show at its saved opacity. This applies only when FadeIn is
-                        // the object's first effect, and only while _currentTime is strictly below
-                        // its startTime.
+                        // the object's first effect, and while _currentTime is at or below its
+                        // startTime, the last tick before it starts to rise.
                         if (effects.effectsName == "FadeIn")
                         {
                             ((FrameworkElement)(ao._element)).Opacity = 0;

@@ -44,6 +44,11 @@ namespace System.Windows.Threading
             }
         }
 
+        public void Stop()
+        {
+            Deployment.Current.Dispatcher.timers.Remove(this);
+        }
+
         internal void RaiseTick()
         {
             Tick?.Invoke(this, EventArgs.Empty);

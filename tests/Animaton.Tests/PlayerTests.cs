@@ -31,7 +31,9 @@ namespace Animaton.Tests
             Assert.Equal("Hello", player.Child<TextBlock>(0).Text);
             Assert.Equal(3, player.Child<Rectangle>(1).StrokeThickness);
 
-            player.Tick(10);
+            player.Tick(1);
+            Assert.Equal(0, player.Child<Rectangle>(1).Opacity);
+            player.Tick(9);
             Assert.Equal(-132.5, Canvas.GetLeft(player.Child<TextBlock>(0)), 9);
             Assert.Equal(0.225, player.Child<Rectangle>(1).Opacity, 9);
 
@@ -42,6 +44,22 @@ namespace Animaton.Tests
             player.Tick(1);
             Assert.Equal(-200, Canvas.GetLeft(player.Child<TextBlock>(0)));
             Assert.Equal(0, player.Child<Rectangle>(1).Opacity);
+        }
+
+        [Fact]
+        public void StartingAgainLeavesOneTimerDrivingTheFrames()
+        {
+            Player player = Start(Xml(Movie(), Item("TextBlock"), Element("TextBlock", Text), Effect("SlideFromLeft")));
+            // The package's own copy of the player, loaded apart from the one the tests reference.
+            dynamic controller = ((Grid)((UserControl)player.Host.Application.RootVisual).Content).Children[0];
+
+            controller.Start("XAP");
+            player.Tick(10);
+            Assert.Equal(-132.5, Canvas.GetLeft(player.Child<TextBlock>(0)), 9);
+
+            controller.Stop();
+            player.Tick(10);
+            Assert.Equal(-132.5, Canvas.GetLeft(player.Child<TextBlock>(0)), 9);
         }
 
         [Fact]
@@ -58,21 +76,26 @@ namespace Animaton.Tests
         [Fact]
         public void AnErrorAtStartupIsReportedToThePage()
         {
+            (Player player, string page) = StartReportingErrors(Xml(Movie(), Item("Shape"), Element("Polygon", "Points=\"0,0 10,0 5,5\""), Effect("FadeIn")));
+
+            Assert.Null(player.Host.Application.RootVisual);
+            Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight 2 Application " + new NullReferenceException().Message, page);
+        }
+
+        // Starts the package with standard error, where the page's script goes, caught.
+        private static (Player, string) StartReportingErrors(params (string, object)[] entries)
+        {
             TextWriter console = Console.Error;
             var page = new StringWriter();
             Console.SetError(page);
-            Player player;
             try
             {
-                player = Start(Xml(Movie(), Item("Shape"), Element("Polygon", "Points=\"0,0 10,0 5,5\""), Effect("FadeIn")));
+                return (Start(entries), page.ToString());
             }
             finally
             {
                 Console.SetError(console);
             }
-
-            Assert.Null(player.Host.Application.RootVisual);
-            Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight 2 Application " + new NullReferenceException().Message, page.ToString());
         }
 
         [Theory]
@@ -159,9 +182,9 @@ namespace Animaton.Tests
             Assert.Equal((10.0, 20.0, 3, 80.0), (Canvas.GetLeft(shown), Canvas.GetTop(shown), Canvas.GetZIndex(shown), shown.Width));
             Assert.IsType<BitmapImage>(shown.Source);
 
-            Player missing = Start(Xml(Movie(picture), Item("TextBlock"), Element("TextBlock", Text)));
-            Assert.Null(missing.Stage.Background);
-            Assert.Empty(missing.Stage.Children);
+            (Player missing, string page) = StartReportingErrors(Xml(Movie(picture), Item("TextBlock"), Element("TextBlock", Text)));
+            Assert.Null(missing.Host.Application.RootVisual);
+            Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight 2 Application " + new NullReferenceException().Message, page);
         }
     }
 }
