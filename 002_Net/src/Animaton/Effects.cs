@@ -77,5 +77,10 @@ namespace Animaton
             return (this.startTime + this.duration);
         }
 
+        public Effects Copy()
+        {
+            return (Effects)this.MemberwiseClone();
+        }
+
     }    
 }

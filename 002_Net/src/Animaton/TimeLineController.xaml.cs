@@ -137,6 +137,11 @@ namespace Animaton {
             mainClipper.Rect = rectangle;
 
             //create the dispatch timer
+            // A timer from an earlier Start is stopped first, so frames advance once per tick and
+            // Stop detaches the only handler.
+            if (dispatchtimer != null) {
+                dispatchtimer.Stop();
+            }
             dispatchtimer = new DispatcherTimer();                          //create timer
             // The timer starts here with no handler; Start adds RenderFrame afterwards, so the
             // first ticks do nothing.
@@ -283,6 +288,11 @@ namespace Animaton {
                     ((TextBlock)curObject._element).FontFamily = new FontFamily("Verdana");
                     ((TextBlock)curObject._element).FontSize = 30;
                     ((TextBlock)curObject._element).FontWeight = FontWeights.Bold;
+                    // The entry slides and the transform anchors read Width and Height, which an
+                    // auto-sized text leaves NaN, so the text is given the size it measures to.
+                    curObject._element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                    ((TextBlock)curObject._element).Width = curObject._element.DesiredSize.Width;
+                    ((TextBlock)curObject._element).Height = curObject._element.DesiredSize.Height;
                     // Needed because the current-location effects read Canvas.GetLeft and GetTop;
                     // left unset they come back as NaN and the slide math yields NaN.
                     Canvas.SetLeft(curObject._element, 120);
@@ -931,7 +941,9 @@ namespace Animaton {
                             }
                         }
                     }
-                    else if (_currentTime < eff.startTime && j == 0) {
+                    // Held through the start tick itself, since the fade first rises on the tick
+                    // after it.
+                    else if (_currentTime <= eff.startTime && j == 0) {
                         if (eff.effectsName == "FadeIn") {
                             curObject._element.Opacity = 0;
                         }
@@ -1094,7 +1106,7 @@ namespace Animaton {
                 _usePreviewParam = true;
             }
 
-            // Creates a new timer on every call, so each Start adds a further timer.
+            // Creates a new timer on every call and stops the one an earlier call made.
             InitializeParameters();//parameter initialization, and translate to local variables if necessary
             CreateDuplicateTreeFromInitial();
             // Order matters: the copies must exist before the first scene reads their positions,
@@ -1109,15 +1121,19 @@ namespace Animaton {
         //Stop
         public void Stop() {
             // Removing a new delegate instance works because delegates compare by target and
-            // method; it removes one subscription of RenderFrame.
+            // method; it removes one subscription of RenderFrame. The timer stops too, so a
+            // controller that is replaced after Stop leaves nothing running.
             dispatchtimer.Tick -= new EventHandler(RenderFrame);
+            dispatchtimer.Stop();
         }
 
         //Play
         public void Play() {
-            // Each call adds another subscription; without a matching Stop, frames advance more
-            // than once per tick.
+            // Any earlier subscription is removed first, so a Play on a controller that Start
+            // already runs still advances one frame per tick.
+            dispatchtimer.Tick -= new EventHandler(RenderFrame);
             dispatchtimer.Tick += new EventHandler(RenderFrame);
+            dispatchtimer.Start();
         } 
 
         //Reset

@@ -95,8 +95,8 @@ namespace Net.PelriNex
         }
 
         /// <summary>
-        /// The size is applied only when both boxes parse as numbers. Each failure shows its own
-        /// message, so two can appear, and the dialog stays open.
+        /// The size is applied only when both boxes hold numbers from 1 to 5000. Each failure shows
+        /// its own message, so two can appear, and the dialog stays open.
         /// </summary>
         private void button1_Click(object sender, RoutedEventArgs e)
         {
@@ -104,8 +104,8 @@ namespace Net.PelriNex
             double src2;
             int i; 
             
-            // i records a good width. A failed height parse then forces it to 0.
-            if(double.TryParse(this.textBoxWidth.Text, out src1)){
+            // i records a good width. A bad height then forces it to 0.
+            if(double.TryParse(this.textBoxWidth.Text, out src1) && src1 >= 1 && src1 <= 5000){
                 i=1;
             }
             else{
@@ -113,7 +113,7 @@ namespace Net.PelriNex
                 i=0;
             }
             
-            if (!double.TryParse(this.textBoxHeight.Text, out src2))
+            if (!double.TryParse(this.textBoxHeight.Text, out src2) || src2 < 1 || src2 > 5000)
             {
                 MessageBox.Show("Please enter a value from 1 to 5000 for the Height.");
                 i=0;
@@ -159,7 +159,8 @@ namespace Net.PelriNex
             tbao.Execute();
             // The chosen source is held in isrc and reaches the window only on OK.
             this.isrc = tbao.getImageSource();
-            this.textBoxImage.Text = tbao.getImageSource().ToString();
+            // A cancelled dialog gives no source, and so an empty box.
+            this.textBoxImage.Text = tbao.getImageSource()?.ToString();
         }
 
         private void button3_Click(object sender, RoutedEventArgs e)

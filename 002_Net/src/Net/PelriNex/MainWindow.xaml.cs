@@ -561,8 +561,8 @@ namespace Net.PelriNex {
         }
 
         /// <summary>
-        /// Updates only the tree item that was clicked last. The Effects instance has already been
-        /// changed in place by GatherValueCreateEffect.
+        /// Updates only the tree item that was clicked last. The edited Effects instance has
+        /// already taken the stored one's place.
         /// </summary>
         private void editTreeEffects( Effects effect ) {
             if (selectedEffectTreeItem != null) {
@@ -1003,6 +1003,8 @@ namespace Net.PelriNex {
 
         // for the Preview window
         public void DisplayPreviewWindow(string effectString, string commandString) {
+            // The effects may change, so the next Play builds the player anew.
+            isMovieDirty = 1;
             _effectMode = commandString;
             _previewReturnValue = 0;
 
@@ -1417,6 +1419,8 @@ namespace Net.PelriNex {
                         _originalcolor.G = (byte)effect.param2;
                         _originalcolor.B = (byte)effect.param3;
                         _originalcolor.A = (byte)effect.param4;
+                        // OK without the picker keeps the stored colour.
+                        _newcolor = _originalcolor;
                     } else {
                         _param1Entry.Text = effect.param1.ToString();
                         _param2Entry.Text = effect.param2.ToString();
@@ -1542,6 +1546,7 @@ namespace Net.PelriNex {
                 _timeLineController._initialChildren = AnimmationTree;
                 
                 _timeLineController.Start("Editor");
+                isMovieDirty = 0;
                 
                 this.playWindow.Show();
                 isPlayerBuilt = true;
@@ -1552,6 +1557,8 @@ namespace Net.PelriNex {
                     Grid playGridTemp = new Grid();
 
                     playWindow.Content = playGridTemp;
+                    // The old controller is stopped before it is replaced, so its timer ends.
+                    _timeLineController.Stop();
                     _timeLineController = new TimeLineController();
                     _timeLineController._movieWidth = (int)CanvasPage.Width;
                     _timeLineController._movieHeight = (int)CanvasPage.Height;
@@ -1567,6 +1574,7 @@ namespace Net.PelriNex {
                     _timeLineController._initialChildren = AnimmationTree;
 
                     _timeLineController.Start("Editor");
+                    isMovieDirty = 0;
                     isPlaying = true;
                 } else {
                     if (isPlaying == false) {
@@ -1609,7 +1617,8 @@ namespace Net.PelriNex {
                                 break;
                             }
 
-                            if ((newstarttime + newduration) > testStartTime && (newstarttime + newduration) <= (testStartTime + testDuration)) {
+                            // Also catches a new interval that encloses the other one.
+                            if ((newstarttime + newduration) > testStartTime && newstarttime < (testStartTime + testDuration)) {
                                 noOverlap = false;
                                 break;
                             }
@@ -1621,8 +1630,9 @@ namespace Net.PelriNex {
         }
 
         /// <summary>
-        /// For an edit, the overlap check runs first. GatherValueCreateEffect then writes into
-        /// _currentEffect in place, and only the tree text needs updating. For an add, the new
+        /// For an edit, the overlap check runs first. GatherValueCreateEffect then fills a copy of
+        /// _currentEffect, which takes its place once every value has passed, and the tree text is
+        /// updated. For an add, the new
         /// effect is checked against every effect of the object before it is appended.
         /// </summary>
         private void OK_Click(object sender, RoutedEventArgs e) {
@@ -1649,6 +1659,13 @@ namespace Net.PelriNex {
                 return;
             } else {
                 if (newEffect != null && _effectMode == "EditEffect") {
+                    for (int n = 0; n < AnimmationTree.Count; n++) {
+                        int idx = AnimmationTree[n]._effectsList.IndexOf(_currentEffect);
+                        if (idx >= 0) {
+                            AnimmationTree[n]._effectsList[idx] = newEffect;
+                        }
+                    }
+                    _currentEffect = newEffect;
             editTreeEffects( newEffect );
                     _previewReturnValue = 1;
                     _previewController.Stop();
@@ -1672,7 +1689,8 @@ namespace Net.PelriNex {
                             break;
                         }
 
-                        if ((currentStartTime + currentDuration) > testStartTime && (currentStartTime + currentDuration) <= (testStartTime + testDuration)) {
+                        // Also catches a new interval that encloses the other one.
+                        if ((currentStartTime + currentDuration) > testStartTime && currentStartTime < (testStartTime + testDuration)) {
                             noOverlap = false;
                             break;
                         }
@@ -1731,7 +1749,9 @@ namespace Net.PelriNex {
                 Effects newEffect;
 
                 if (commandString == "EditEffect") {
-                    newEffect = _currentEffect;
+                    // A copy is filled, so a value that fails a check below leaves the stored
+                    // effect as it was.
+                    newEffect = _currentEffect.Copy();
                 } else {
                     newEffect = new Effects();
                 }
@@ -2076,8 +2096,9 @@ namespace Net.PelriNex {
                     previewController._previewParam4 = this._newcolor.A;
                 }
 
-                // The old controller is removed from the grid before the new one is added, so only
-                // one preview sits in row 1.
+                // The old controller is stopped and removed from the grid before the new one is
+                // added, so only one preview sits in row 1 and runs.
+                _previewController.Stop();
                 _mainPreviewGrid.Children.Remove(_previewController);
 
                 double w = 420;
@@ -2516,6 +2537,10 @@ namespace Net.PelriNex {
 
         #region ViewOperations
         private void EditEffect_MouseDown(object sender, MouseButtonEventArgs e) {
+            // The preview copies the selected object, so there must be one, as for Delete.
+            if (selectedObject == null) {
+                return;
+            }
             this.DisplayPreviewWindow("", "EditEffect");
         }
 
@@ -2540,6 +2565,7 @@ namespace Net.PelriNex {
                     for (int idx = 0; idx < ani._effectsList.Count; idx++) {
                         Effects effect = ani._effectsList[idx];
                         if (selectedEffectTreeItem.Name == effect._refString) {
+                            isMovieDirty = 1;
                             ani._effectsList.Remove(effect);
                             selectedEffectTreeParentItem.Items.Remove(selectedEffectTreeItem);
                             return;
@@ -3015,7 +3041,11 @@ namespace Net.PelriNex {
             if (isPlayerBuilt) {
                 isPlayerBuilt = false;
                 _timeLineController.Stop();
-                playWindow.Hide();
+                // The next Play builds a new window, so this one is closed rather than left
+                // hidden, where it would cancel its own closing and keep the application running.
+                playWindow.Closing -= new System.ComponentModel.CancelEventHandler(PlayWindowClose);
+                playWindow.Close();
+                playWindow = null;
             }
 
             isMovieDirty = 1;

@@ -92,7 +92,8 @@ namespace Net.PelriNex
         /// <summary>
         /// Each field is validated and applied on its own. A bad value shows a message for that
         /// field only, and the other fields are still applied. Accepted values lie strictly between
-        /// -5000 and 5000 and are parsed with the current culture.
+        /// -5000 and 5000, and from 0 for the width and height, and are parsed with the current
+        /// culture.
         /// </summary>
         private void apply_Click(object sender, RoutedEventArgs e)
         {
@@ -119,7 +120,7 @@ namespace Net.PelriNex
                 }
 
                 double width;
-                if (double.TryParse(this.textBoxWidth.Text, out width) && width > -5000 && width < 5000)
+                if (double.TryParse(this.textBoxWidth.Text, out width) && width >= 0 && width < 5000)
                 {
                     if (mainWindow.selectedObject.GetType().ToString().Equals("Net.PelriNex.Studio.ValueObjects.TextBoxObject"))
                     {
@@ -141,7 +142,7 @@ namespace Net.PelriNex
                 }
 
                 double height;
-                if (double.TryParse(this.textBoxHeight.Text, out height) && height > -5000 && height < 5000)
+                if (double.TryParse(this.textBoxHeight.Text, out height) && height >= 0 && height < 5000)
                 {
                     if (mainWindow.selectedObject.GetType().ToString().Equals("Net.PelriNex.Studio.ValueObjects.TextBoxObject"))
                     {
@@ -151,33 +152,33 @@ namespace Net.PelriNex
                         mainWindow.selectedObject.GetType().ToString().Equals("System.Windows.Shapes.Ellipse"))
                     {
                         ((System.Windows.Shapes.Shape)mainWindow.selectedObject).Height = height;
-                        ((System.Windows.Shapes.Shape)mainWindow.selectedObject).Stroke = this.strokeColorRectangle.Fill;
                     }
                     else if (mainWindow.selectedObject.GetType().ToString().Equals("Net.PelriNex.Studio.ValueObjects.ImageObject"))
                     {
                         ((ImageObject)mainWindow.selectedObject).Height = height;
                     }
-
-                    // Only shapes get a selected index in the constructor. For other types the
-                    // disabled box stays at -1, so this cast to Shape is skipped.
-                    if (this.comboBoxStrokeThickness.SelectedIndex >= 0 && this.comboBoxStrokeThickness.SelectedIndex <= 20)
-                    {
-                        ((System.Windows.Shapes.Shape)mainWindow.selectedObject).StrokeThickness = (this.comboBoxStrokeThickness.SelectedIndex + 1);
-                    }
-                    else
-                    {
-                        // The message is shown only for shapes, since other types have no
-                        // thickness to set.
-                        if (mainWindow.selectedObject.GetType().ToString().Equals("System.Windows.Shapes.Rectangle") ||
-                            mainWindow.selectedObject.GetType().ToString().Equals("System.Windows.Shapes.Ellipse"))
-                        {
-                            MessageBox.Show("Please enter a valid value for the Stroke Thickness property.");
-                        }
-                    }
                 }
                 else
                 {
                     MessageBox.Show("Please enter a valid value for the Height property.");
+                }
+
+                // Only shapes get a selected index in the constructor. For other types the
+                // disabled box stays at -1, so these casts to Shape are skipped.
+                if (this.comboBoxStrokeThickness.SelectedIndex >= 0 && this.comboBoxStrokeThickness.SelectedIndex <= 20)
+                {
+                    ((System.Windows.Shapes.Shape)mainWindow.selectedObject).Stroke = this.strokeColorRectangle.Fill;
+                    ((System.Windows.Shapes.Shape)mainWindow.selectedObject).StrokeThickness = (this.comboBoxStrokeThickness.SelectedIndex + 1);
+                }
+                else
+                {
+                    // The message is shown only for shapes, since other types have no
+                    // thickness to set.
+                    if (mainWindow.selectedObject.GetType().ToString().Equals("System.Windows.Shapes.Rectangle") ||
+                        mainWindow.selectedObject.GetType().ToString().Equals("System.Windows.Shapes.Ellipse"))
+                    {
+                        MessageBox.Show("Please enter a valid value for the Stroke Thickness property.");
+                    }
                 }
             }
         }

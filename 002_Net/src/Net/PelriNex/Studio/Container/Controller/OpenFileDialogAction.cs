@@ -28,8 +28,8 @@ namespace Net.PelriNex.Studio.Container.Controller
             Debug.WriteLine("Open File Dialog Action");
             Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
 
-            // The filter lists exactly the four extensions handled by the decoder branches below.
-            dlg.Filter = "Image Files (*.png;*.jpg;*.gif;*.bmp)|*.png;*.jpg;*.gif;*.bmp";
+            // The filter lists exactly the extensions handled by the decoder branches below.
+            dlg.Filter = "Image Files (*.png;*.jpg;*.jpeg;*.gif;*.bmp)|*.png;*.jpg;*.jpeg;*.gif;*.bmp";
 
             Nullable<bool> result = dlg.ShowDialog();
 
@@ -38,7 +38,7 @@ namespace Net.PelriNex.Studio.Container.Controller
                 String fileName = dlg.FileName;
                 
                 // The extension is compared in lower case, so ".PNG" and ".png" take the same
-                // branch; an extension matching none of the four leaves isrc as it was.
+                // branch; an extension matching none of them leaves isrc as it was.
                 if (System.IO.Path.GetExtension(fileName).ToLower().Equals(".bmp"))
                 {
                     Uri uri = new Uri(fileName, UriKind.RelativeOrAbsolute);
@@ -49,7 +49,7 @@ namespace Net.PelriNex.Studio.Container.Controller
 
                     return;
                 }
-                else if (System.IO.Path.GetExtension(fileName).ToLower().Equals(".jpg"))
+                else if (System.IO.Path.GetExtension(fileName).ToLower().Equals(".jpg") || System.IO.Path.GetExtension(fileName).ToLower().Equals(".jpeg"))
                 {
                     Uri uri = new Uri(fileName, UriKind.RelativeOrAbsolute);
                     JpegBitmapDecoder decoder = new JpegBitmapDecoder(uri, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);

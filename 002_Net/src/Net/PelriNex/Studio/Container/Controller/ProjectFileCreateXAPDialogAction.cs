@@ -58,6 +58,8 @@ namespace Net.PelriNex.Studio.Container.Controller
             // folder, e.g. "_3logo.png".
             string imgPath = outputDir + "\\_" + this.imgNameCounter.ToString() + fileName;
             System.IO.File.Copy(dirName + "\\" + fileName, imgPath, true);
+            // The copy keeps a read-only attribute, which would stop its deletion below.
+            System.IO.File.SetAttributes(imgPath, FileAttributes.Normal);
                 imgNameCounter++;
                 // The counter wraps after 10000, so prefixes repeat only after that many temporary
                 // files.
@@ -114,90 +116,80 @@ namespace Net.PelriNex.Studio.Container.Controller
 
 
                     // FileMode.Create overwrites any existing Animaton.xml in the chosen folder.
-                    System.IO.FileStream outfilestream = System.IO.File.Open(xmlfile, System.IO.FileMode.Create);
-                    XmlWriter xmlObjectReader = XmlWriter.Create(outfilestream);
-
-                    xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                    xmlObjectReader.WriteStartElement("PelriNexAnimation");
-                    xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                    movieparameters = new MovieParameters();
-                    movieparameters.UniqueIDCounter = this.mainWindow.uniqueID;
-                    movieparameters.FrameRate = this.mainWindow.framerate;
-                    movieparameters.SnapToGrid = this.mainWindow.m_snapToGrid;
-                    movieparameters.GridSize = this.mainWindow.GridSize;
-                    movieparameters.DisplayGrid = this.mainWindow.m_displayGrid;
-                    movieparameters.ImageSrc = this.mainWindow.backgroundImageSrc;
-                    movieparameters.BackgroundBrush = this.mainWindow.backgroundBrush;
-                    movieparameters.MovieWidth = (int)this.mainWindow.CanvasPage.Width;
-                    movieparameters.MovieHeight = (int)this.mainWindow.CanvasPage.Height;
-                    // When a background image is set, the brush is dropped so the exported
-                    // settings carry only the image.
-                    if (this.mainWindow.backgroundImageSrc != null)
+                    // The stream and writer are closed however the export ends, so the file is not
+                    // left locked.
+                    using (System.IO.FileStream outfilestream = System.IO.File.Open(xmlfile, System.IO.FileMode.Create))
+                    using (XmlWriter xmlObjectReader = XmlWriter.Create(outfilestream))
                     {
-                        movieparameters.BackgroundBrush = null;
-                    }
-                    xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                    // The document is a flat sequence of XAML fragments separated by empty
-                    // Separator elements: parameters first, then for each item the item, its
-                    // element and its effects. The reader has to rely on this order and on the
-                    // separators.
-                    System.Windows.Markup.XamlWriter.Save(movieparameters, xmlObjectReader);
 
-                    xmlObjectReader.WriteStartElement("Separator");
-                    xmlObjectReader.WriteEndElement();
-                    xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                    xmlObjectReader.WriteWhitespace(Environment.NewLine);
-
-                    // The tree is refreshed before it is read, so the export reflects the current
-                    // page.
-                    this.mainWindow.RefreshAnimationTree();
-                    for (int i = 0; i < this.mainWindow.AnimmationTree.Count; i++)
-                    {
-                        Animaton.AnimatableObject itemvalue = this.mainWindow.AnimmationTree[i];
-                        System.Windows.Markup.XamlWriter.Save(itemvalue, xmlObjectReader);
-
-                        xmlObjectReader.WriteStartElement("Separator");
-                        xmlObjectReader.WriteEndElement();
                         xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                        xmlObjectReader.WriteStartElement("PelriNexAnimation");
                         xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                        System.Windows.Markup.XamlWriter.Save(itemvalue._element, xmlObjectReader);
-
-                        xmlObjectReader.WriteStartElement("Separator");
-                        xmlObjectReader.WriteEndElement();
-                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
-
-                        for (int j = 0; j < itemvalue._effectsList.Count; j++)
+                        movieparameters = new MovieParameters();
+                        movieparameters.UniqueIDCounter = this.mainWindow.uniqueID;
+                        movieparameters.FrameRate = this.mainWindow.framerate;
+                        movieparameters.SnapToGrid = this.mainWindow.m_snapToGrid;
+                        movieparameters.GridSize = this.mainWindow.GridSize;
+                        movieparameters.DisplayGrid = this.mainWindow.m_displayGrid;
+                        movieparameters.ImageSrc = this.mainWindow.backgroundImageSrc;
+                        movieparameters.BackgroundBrush = this.mainWindow.backgroundBrush;
+                        movieparameters.MovieWidth = (int)this.mainWindow.CanvasPage.Width;
+                        movieparameters.MovieHeight = (int)this.mainWindow.CanvasPage.Height;
+                        // When a background image is set, the brush is dropped so the exported
+                        // settings carry only the image.
+                        if (this.mainWindow.backgroundImageSrc != null)
                         {
-                            Animaton.Effects keyframeVO = itemvalue._effectsList[j];
+                            movieparameters.BackgroundBrush = null;
+                        }
+                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                        // The document is a flat sequence of XAML fragments separated by empty
+                        // Separator elements: parameters first, then for each item the item, its
+                        // element and its effects. The reader has to rely on this order and on the
+                        // separators.
+                        System.Windows.Markup.XamlWriter.Save(movieparameters, xmlObjectReader);
 
-                            System.Windows.Markup.XamlWriter.Save(keyframeVO, xmlObjectReader);
+                        xmlObjectReader.WriteStartElement("Separator");
+                        xmlObjectReader.WriteEndElement();
+                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
+
+                        // The tree is refreshed before it is read, so the export reflects the current
+                        // page.
+                        this.mainWindow.RefreshAnimationTree();
+                        for (int i = 0; i < this.mainWindow.AnimmationTree.Count; i++)
+                        {
+                            Animaton.AnimatableObject itemvalue = this.mainWindow.AnimmationTree[i];
+                            System.Windows.Markup.XamlWriter.Save(itemvalue, xmlObjectReader);
 
                             xmlObjectReader.WriteStartElement("Separator");
                             xmlObjectReader.WriteEndElement();
                             xmlObjectReader.WriteWhitespace(Environment.NewLine);
                             xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                            System.Windows.Markup.XamlWriter.Save(itemvalue._element, xmlObjectReader);
+
+                            xmlObjectReader.WriteStartElement("Separator");
+                            xmlObjectReader.WriteEndElement();
+                            xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                            xmlObjectReader.WriteWhitespace(Environment.NewLine);
+
+                            for (int j = 0; j < itemvalue._effectsList.Count; j++)
+                            {
+                                Animaton.Effects keyframeVO = itemvalue._effectsList[j];
+
+                                System.Windows.Markup.XamlWriter.Save(keyframeVO, xmlObjectReader);
+
+                                xmlObjectReader.WriteStartElement("Separator");
+                                xmlObjectReader.WriteEndElement();
+                                xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                                xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                            }
                         }
+                        // The XML must be closed and flushed before it is copied into the package
+                        // below, or the part would receive a truncated file.
+                        xmlObjectReader.WriteEndElement();
+                        xmlObjectReader.Close();
+                        outfilestream.Close();
                     }
-                    // The XML must be closed and flushed before it is copied into the package
-                    // below, or the part would receive a truncated file.
-                    xmlObjectReader.WriteEndElement();
-                    xmlObjectReader.Close();
-                    outfilestream.Close();
-
-                    System.IO.Packaging.Package zippackage = null;
-
-                    // FileMode.Create replaces any existing Animaton.xap in the folder.
-                    zippackage = System.IO.Packaging.Package.Open(xapFile, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
-
-                    Uri appdllSourceFile = new Uri(@"/Animaton.dll", UriKind.Relative);
-                    PackagePart defPart = zippackage.CreatePart(appdllSourceFile, "");
-
-                    Uri appManifestSourceFile = new Uri(@"/AppManifest.xaml", UriKind.Relative);
-                    PackagePart defPart1 = zippackage.CreatePart(appManifestSourceFile, "");
-
-                    Uri xmlFileUri = new Uri(@"/Animaton.xml", UriKind.Relative);
-                    PackagePart xmlPackagePart = zippackage.CreatePart(xmlFileUri, "");
 
                     // The DLL and manifest are copied into the output folder under prefixed names
                     // and then packed from there. The counter keeps these names apart from the
@@ -208,36 +200,58 @@ namespace Net.PelriNex.Studio.Container.Controller
                     string appManifestSrcFile = selectedDir + "\\_" + imgNameCounter.ToString() + "AppManifest.xaml";
                     imgNameCounter++;
                     if (imgNameCounter > 10000) imgNameCounter = 0;
-                    System.IO.File.Copy(appdllFile, appdllSrcFile, true);
 
-                    System.IO.File.Copy(appmanifestFile, appManifestSrcFile, true);
-                    this.AddFile(appdllSrcFile, defPart.GetStream());
-                    this.AddFile(appManifestSrcFile, defPart1.GetStream());
-                    this.AddFile(xmlfile, xmlPackagePart.GetStream());
+                    System.IO.Packaging.Package zippackage = null;
 
-                    if (this.mainWindow.backgroundImageSrc != null)
+                    // FileMode.Create replaces any existing Animaton.xap in the folder.
+                    // The package is closed however the export ends, so a failed copy does not leave
+                    // it open and locked.
+                    using (zippackage = System.IO.Packaging.Package.Open(xapFile, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
                     {
-                        AddImageSourcePath(this.mainWindow.backgroundImageSrc, zippackage, selectedDir);
-                    }
 
-                    // Images are packed after the fixed parts, and the background image goes
-                    // first. Items whose _type is exactly "Image" are assumed to carry an
-                    // ImageObject element.
-                    for (int i = 0; i < this.mainWindow.AnimmationTree.Count; i++)
-                    {
-                        Animaton.AnimatableObject itemvalue = this.mainWindow.AnimmationTree[i];
+                        Uri appdllSourceFile = new Uri(@"/Animaton.dll", UriKind.Relative);
+                        PackagePart defPart = zippackage.CreatePart(appdllSourceFile, "");
 
-                        if (itemvalue._type == "Image")
+                        Uri appManifestSourceFile = new Uri(@"/AppManifest.xaml", UriKind.Relative);
+                        PackagePart defPart1 = zippackage.CreatePart(appManifestSourceFile, "");
+
+                        Uri xmlFileUri = new Uri(@"/Animaton.xml", UriKind.Relative);
+                        PackagePart xmlPackagePart = zippackage.CreatePart(xmlFileUri, "");
+
+                        System.IO.File.Copy(appdllFile, appdllSrcFile, true);
+
+                        System.IO.File.Copy(appmanifestFile, appManifestSrcFile, true);
+                        // The copies keep a read-only attribute, which would stop their deletion.
+                        System.IO.File.SetAttributes(appdllSrcFile, FileAttributes.Normal);
+                        System.IO.File.SetAttributes(appManifestSrcFile, FileAttributes.Normal);
+                        this.AddFile(appdllSrcFile, defPart.GetStream());
+                        this.AddFile(appManifestSrcFile, defPart1.GetStream());
+                        this.AddFile(xmlfile, xmlPackagePart.GetStream());
+
+                        if (this.mainWindow.backgroundImageSrc != null)
                         {
-                            Net.PelriNex.Studio.ValueObjects.ImageObject imgObj = (Net.PelriNex.Studio.ValueObjects.ImageObject)(object)itemvalue._element;
-                            AddImageSourcePath(imgObj.Source, zippackage, selectedDir);
+                            AddImageSourcePath(this.mainWindow.backgroundImageSrc, zippackage, selectedDir);
                         }
-                    }
 
-                    // The package is closed before the sample page is copied and the temporary
-                    // files are deleted, so the zip is complete on disk first.
-                    zippackage.Flush();
-                    zippackage.Close();
+                        // Images are packed after the fixed parts, and the background image goes
+                        // first. Items whose _type is exactly "Image" are assumed to carry an
+                        // ImageObject element.
+                        for (int i = 0; i < this.mainWindow.AnimmationTree.Count; i++)
+                        {
+                            Animaton.AnimatableObject itemvalue = this.mainWindow.AnimmationTree[i];
+
+                            if (itemvalue._type == "Image")
+                            {
+                                Net.PelriNex.Studio.ValueObjects.ImageObject imgObj = (Net.PelriNex.Studio.ValueObjects.ImageObject)(object)itemvalue._element;
+                                AddImageSourcePath(imgObj.Source, zippackage, selectedDir);
+                            }
+                        }
+
+                        // The package is closed before the sample page is copied and the temporary
+                        // files are deleted, so the zip is complete on disk first.
+                        zippackage.Flush();
+                        zippackage.Close();
+                    }
 
                     System.IO.File.Copy(sampleHtml, htFile, true);
 
@@ -270,7 +284,8 @@ namespace Net.PelriNex.Studio.Container.Controller
         /// </summary>
         public void AddFile(string filePath, System.IO.Stream outstream)
         {
-            System.IO.FileStream infilestream = System.IO.File.Open(filePath, System.IO.FileMode.Open);
+            // Read access is enough, and lets a read-only file be packed.
+            System.IO.FileStream infilestream = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             BinaryReader br = new System.IO.BinaryReader(infilestream);
             BinaryWriter bw = new System.IO.BinaryWriter(outstream);
             System.Byte[] buffer = new byte[32768];

@@ -44,80 +44,84 @@ namespace Net.PelriNex.Studio.Container.Controller
                     filename = filedialog.FileName;
 
                     string fn = filename;
-                    FileStream fs = System.IO.File.Open(fn, FileMode.Create);
-                    XmlWriter mWriter = XmlWriter.Create(fs);
-                    mWriter.WriteWhitespace(Environment.NewLine);
-                    mWriter.WriteStartElement("PelriNexAnimator");
-                    mWriter.WriteWhitespace(Environment.NewLine);
-                    //
-                    //Movie Parameters
-                    //
-                    movieparameters = new MovieParameters();
-                    movieparameters.UniqueIDCounter = mainWindow.uniqueID;
-                    movieparameters.FrameRate = mainWindow.framerate;
-                    movieparameters.SnapToGrid = mainWindow.m_snapToGrid;
-                    movieparameters.MovieWidth = (int)mainWindow.CanvasPage.Width;
-                    movieparameters.MovieHeight = (int)mainWindow.CanvasPage.Height;
-                    movieparameters.GridSize = mainWindow.GridSize;
-                    movieparameters.DisplayGrid = mainWindow.m_displayGrid;
-                    movieparameters.ImageSrc = mainWindow.backgroundImageSrc;
-                    movieparameters.BackgroundBrush = mainWindow.backgroundBrush;
-                    if (mainWindow.backgroundImageSrc != null)
+                    // The stream and writer are closed however the save ends, so the file is not left
+                    // locked.
+                    using (FileStream fs = System.IO.File.Open(fn, FileMode.Create))
+                    using (XmlWriter mWriter = XmlWriter.Create(fs))
                     {
-                        movieparameters.BackgroundBrush = null;
-                    }
+                        mWriter.WriteWhitespace(Environment.NewLine);
+                        mWriter.WriteStartElement("PelriNexAnimator");
+                        mWriter.WriteWhitespace(Environment.NewLine);
+                        //
+                        //Movie Parameters
+                        //
+                        movieparameters = new MovieParameters();
+                        movieparameters.UniqueIDCounter = mainWindow.uniqueID;
+                        movieparameters.FrameRate = mainWindow.framerate;
+                        movieparameters.SnapToGrid = mainWindow.m_snapToGrid;
+                        movieparameters.MovieWidth = (int)mainWindow.CanvasPage.Width;
+                        movieparameters.MovieHeight = (int)mainWindow.CanvasPage.Height;
+                        movieparameters.GridSize = mainWindow.GridSize;
+                        movieparameters.DisplayGrid = mainWindow.m_displayGrid;
+                        movieparameters.ImageSrc = mainWindow.backgroundImageSrc;
+                        movieparameters.BackgroundBrush = mainWindow.backgroundBrush;
+                        if (mainWindow.backgroundImageSrc != null)
+                        {
+                            movieparameters.BackgroundBrush = null;
+                        }
 
-                    XamlWriter.Save(movieparameters, mWriter);
+                        XamlWriter.Save(movieparameters, mWriter);
 
-                    mWriter.WriteStartElement("Separator");
-                    mWriter.WriteEndElement();
-
-                    mWriter.WriteWhitespace(Environment.NewLine);
-                    mWriter.WriteWhitespace(Environment.NewLine);
-
-
-                    //
-                    // Write the whole canavas
-                    //
-                    XamlWriter.Save(mainWindow.CanvasPage, mWriter);
-
-                    mWriter.WriteStartElement("Separator");
-                    mWriter.WriteEndElement();
-
-                    
-                    mWriter.WriteWhitespace(Environment.NewLine);
-                    mWriter.WriteWhitespace(Environment.NewLine);
-
-
-                    //
-                    // Write the animation tree to disk
-                    //
-                    mainWindow.RefreshAnimationTree();
-                    for (int i = 0; i < mainWindow.AnimmationTree.Count; i++)
-                    {
-                        AnimatableObject animatable = mainWindow.AnimmationTree[i];
-                        XamlWriter.Save(animatable, mWriter);
                         mWriter.WriteStartElement("Separator");
                         mWriter.WriteEndElement();
 
                         mWriter.WriteWhitespace(Environment.NewLine);
                         mWriter.WriteWhitespace(Environment.NewLine);
 
-                        for (int j = 0; j < animatable._effectsList.Count; j++)
+
+                        //
+                        // Write the whole canavas
+                        //
+                        XamlWriter.Save(mainWindow.CanvasPage, mWriter);
+
+                        mWriter.WriteStartElement("Separator");
+                        mWriter.WriteEndElement();
+
+                    
+                        mWriter.WriteWhitespace(Environment.NewLine);
+                        mWriter.WriteWhitespace(Environment.NewLine);
+
+
+                        //
+                        // Write the animation tree to disk
+                        //
+                        mainWindow.RefreshAnimationTree();
+                        for (int i = 0; i < mainWindow.AnimmationTree.Count; i++)
                         {
-                            Effects effects = animatable._effectsList[j];
-                            XamlWriter.Save(effects, mWriter);
+                            AnimatableObject animatable = mainWindow.AnimmationTree[i];
+                            XamlWriter.Save(animatable, mWriter);
                             mWriter.WriteStartElement("Separator");
                             mWriter.WriteEndElement();
 
                             mWriter.WriteWhitespace(Environment.NewLine);
                             mWriter.WriteWhitespace(Environment.NewLine);
-                        }
-                    }
 
-                    mWriter.WriteEndElement();
-                    mWriter.Close();
-                    fs.Close();
+                            for (int j = 0; j < animatable._effectsList.Count; j++)
+                            {
+                                Effects effects = animatable._effectsList[j];
+                                XamlWriter.Save(effects, mWriter);
+                                mWriter.WriteStartElement("Separator");
+                                mWriter.WriteEndElement();
+
+                                mWriter.WriteWhitespace(Environment.NewLine);
+                                mWriter.WriteWhitespace(Environment.NewLine);
+                            }
+                        }
+
+                        mWriter.WriteEndElement();
+                        mWriter.Close();
+                        fs.Close();
+                    }
                     mainWindow.project.Header = filename;
                     System.Windows.Forms.MessageBox.Show("File saved successfully.");
                     mainWindow.isDirty = 0;

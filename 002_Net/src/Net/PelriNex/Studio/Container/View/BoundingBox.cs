@@ -375,6 +375,8 @@ namespace Net.PelriNex.Studio.Container.View
             double ChgTop;
             if (_snapToGrid == 1)
             {
+                // The trailing edges need a size, which an auto-sized item does not have yet.
+                EnsureSizeIsValid(adornedElement);
                 double newLeft = this.SnapPosAdd(oldLeft, args.HorizontalChange);
                 double hAdjStart = this.SnapAddChanges(newLeft, oldLeft);
                 // Right edge as a coordinate: left + width - 1.
