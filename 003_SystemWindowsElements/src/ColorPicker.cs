@@ -45,8 +45,8 @@ namespace System.Windows.Elements {
                 new FrameworkPropertyMetadata(typeof(ColorPicker)));
 
             // Black is the default for Color and InternalColor and the start colour of the default
-            // accumulator. That accumulator is created once in the metadata, so every picker
-            // without its own value shares the same instance.
+            // accumulator. That accumulator is created once in the metadata, so each picker sets
+            // its own in the constructor rather than share it.
             RgbColor value = ColorSpaceConverter.ToRgb(Media.Colors.Black);
             AccumulatorKey =
                 DependencyProperty.RegisterReadOnly(
@@ -73,6 +73,7 @@ namespace System.Windows.Elements {
         }
 
         public ColorPicker() {
+            this.SetValue(AccumulatorKey, new ColorAccumulator(ColorSpaceConverter.ToRgb(Media.Colors.Black)));
             this.InitializeBindings();
         }
 

@@ -168,6 +168,14 @@ namespace System.Windows.Elements {
 
             String newText = this.Text;
 
+            // A read-only box, or one that the input would take past MaxLength, may not take the
+            // text as built below, so nothing is parsed or locked here and OnTextChanged checks
+            // whatever change does arrive.
+            if (this.IsReadOnly || (this.MaxLength > 0 && newText.Length - newSelectionLength + e.Text.Length > this.MaxLength)) {
+                base.OnPreviewTextInput(e);
+                return;
+            }
+
             if (newSelectionLength > 0) {
                 // With a selection, the caret after the removed span moves back by the selection
                 // length.

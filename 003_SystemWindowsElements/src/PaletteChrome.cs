@@ -31,7 +31,11 @@ namespace System.Windows.Elements {
                 DefaultValue = 8d,
                 AffectsRender = true,
                 PropertyChangedCallback = (d, e) => {
-                    ((PaletteChrome)d).InvalidatePalette();
+                    // The bitmap size follows the factor, so a sized palette is built again.
+                    PaletteChrome chrome = (PaletteChrome)d;
+                    if (chrome.colorMixerPalette != null) {
+                        chrome.InitializePalette(chrome.RenderSize.Width, chrome.RenderSize.Height);
+                    }
                 },
                 CoerceValueCallback = (d, o) => {
                     // A factor below 1 would make the bitmap larger than the element, so values
@@ -46,7 +50,8 @@ namespace System.Windows.Elements {
             typeof(PaletteChrome),
             new FrameworkPropertyMetadata(
                 false,
-                FrameworkPropertyMetadataOptions.AffectsRender));
+                FrameworkPropertyMetadataOptions.AffectsRender,
+                (d, e) => ((PaletteChrome)d).InvalidatePalette()));
 
         public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register(
             "Background",
@@ -100,11 +105,11 @@ namespace System.Windows.Elements {
             this.dpiX = 96 * m.M11;
             this.dpiY = 96 * m.M22;
             this.paletteBpp = 4;
-            // Example: a 200 by 100 element with factor 8 gives a 25 by 13 bitmap, since 12.5
-            // rounds to the even number 12? No: Math.Round(12.5) gives 12, so the bitmap is 25 by
-            // 12.
-            this.paletteHeight = (Int32)Math.Round(height / ReductionFactor);
-            this.paletteWidth = (Int32)Math.Round(width / ReductionFactor);
+            // Example: a 200 by 100 element with factor 8 gives a 25 by 12 bitmap, since
+            // Math.Round(12.5) gives the even number 12. Each side is at least 1 pixel, since a
+            // bitmap cannot be empty.
+            this.paletteHeight = Math.Max(1, (Int32)Math.Round(height / ReductionFactor));
+            this.paletteWidth = Math.Max(1, (Int32)Math.Round(width / ReductionFactor));
             this.paletteStride = paletteWidth * paletteBpp;
             this.palettePixels = new Byte[paletteHeight * paletteStride];
             this.colorMixerPalette = new WriteableBitmap(paletteWidth, paletteHeight, dpiX, dpiY, PixelFormats.Bgra32, null);
@@ -131,8 +136,8 @@ namespace System.Windows.Elements {
                         palettePixels[offset + 1] = mixerColor.G;
                         palettePixels[offset + 2] = mixerColor.R;
                         // Bgra32 stores bytes in blue, green, red, alpha order. Alpha is forced to
-                        // 255 unless IsAlphaDisplayed is set; changing IsAlphaDisplayed alone only
-                        // re-renders and does not repaint the pixels.
+                        // 255 unless IsAlphaDisplayed is set; changing IsAlphaDisplayed repaints
+                        // the pixels.
                         palettePixels[offset + 3] = (isAlphaDisplayed) ? mixerColor.A : (Byte)255;
                     }
                 }
