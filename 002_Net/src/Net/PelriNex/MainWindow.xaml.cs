@@ -1632,8 +1632,8 @@ namespace Net.PelriNex {
         /// <summary>
         /// For an edit, the overlap check runs first. GatherValueCreateEffect then fills a copy of
         /// _currentEffect, which takes its place once every value has passed, and the tree text is
-        /// updated. For an add, the new
-        /// effect is checked against every effect of the object before it is appended.
+        /// updated. For an add, the new effect is checked against every effect of the object
+        /// before it is appended.
         /// </summary>
         private void OK_Click(object sender, RoutedEventArgs e) {
             bool noOverlap = true;
