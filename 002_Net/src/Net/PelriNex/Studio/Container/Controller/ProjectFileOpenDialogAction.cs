@@ -20,10 +20,11 @@ namespace Net.PelriNex.Studio.Container.Controller
 {
     class ProjectFileOpenDialogAction : CodeAction
     {
-        // Types that a saved project holds: the editor's own, the page and its shapes, and the
-        // brushes, pictures, transforms and text decorations they carry.
+        // Types that a saved project holds: the editor's own, the page and its shapes, the
+        // brushes, pictures, transforms and text decorations they carry, and the context menu
+        // with its menu items that a drawn rectangle carries.
         private static readonly string[] ProjectNamespaces = { "Animaton", "Net.PelriNex.Studio.ValueObjects", "System.Windows.Shapes", "System.Windows.Media", "System.Windows.Media.Imaging" };
-        private static readonly Type[] ProjectTypes = { typeof(Canvas), typeof(TextDecoration), typeof(TextDecorationCollection), typeof(NullExtension), typeof(string) };
+        private static readonly Type[] ProjectTypes = { typeof(Canvas), typeof(ContextMenu), typeof(MenuItem), typeof(TextDecoration), typeof(TextDecorationCollection), typeof(NullExtension), typeof(string) };
 
         MovieParameters mv;
         public ProjectFileOpenDialogAction(MainWindow window)
