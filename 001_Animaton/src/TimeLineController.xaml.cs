@@ -294,7 +294,7 @@ namespace Animaton
                     Canvas.SetZIndex(aellipse, Canvas.GetZIndex(objectitem));
                     aellipse.Width = ((Ellipse)objectitem).Width;
                     aellipse.Height = ((Ellipse)objectitem).Height;
-                    aellipse.Opacity = ((Ellipse)objectitem).Opacity; ;
+                    aellipse.Opacity = ((Ellipse)objectitem).Opacity;
                     return aellipse;
                 }
             }
@@ -412,7 +412,7 @@ namespace Animaton
                             // ReadOuterXml consumes the whole subtree and moves the reader past
                             // it, so nested nodes are not seen by this loop.
                             string TextDecorationsStr = reader.ReadOuterXml();
-                            string bgbrush = "{x:Null}";
+                            string decoration = "{x:Null}";
                             // Only an underline is recognised. Any other decoration leaves the
                             // TextBlock unchanged.
                             if (TextDecorationsStr.Contains("Location="))
@@ -424,19 +424,19 @@ namespace Animaton
                                 // below.
                                 string substringstr = TextDecorationsStr.Substring(indx, 20);
                                 if (substringstr.Contains("Underline"))
-                                    bgbrush = "Underline";
+                                    decoration = "Underline";
                             }
                             // The decoration goes onto the most recently read TextBlock, so it
                             // must follow that TextBlock in the file.
-                            if ((bgbrush != null) && (bgbrush != "{x:Null}") && (currentTextBlock != null))
+                            if ((decoration != null) && (decoration != "{x:Null}") && (currentTextBlock != null))
                             {
-                                if(bgbrush == "Underline")
+                                if(decoration == "Underline")
                                     currentTextBlock.TextDecorations = TextDecorations.Underline;
                             }
                         }
                         else if (reader.Name == "TextDecoration")
                         {
-                            string TextDecStr = reader.ReadOuterXml();
+                            reader.ReadOuterXml();
                         }
                         else if (reader.Name == "TextBlock")
                         {
@@ -558,27 +558,27 @@ namespace Animaton
                         else if (reader.Name == "ContextMenu")
                         {
                             // Context menu subtrees carry no animation data and are skipped whole.
-                            string contextmenustr = reader.ReadOuterXml();
+                            reader.ReadOuterXml();
                         }
                         else if (reader.Name == "Rectangle.ContextMenu")
                         {
-                            string contextmenustr = reader.ReadOuterXml();
+                            reader.ReadOuterXml();
                         }
                         else if (reader.Name == "Ellipse.ContextMenu")
                         {
-                            string contextmenustr = reader.ReadOuterXml();
+                            reader.ReadOuterXml();
                         }
                         else if (reader.Name == "Image.ContextMenu")
                         {
-                            string contextmenustr = reader.ReadOuterXml();
+                            reader.ReadOuterXml();
                         }
                         else if (reader.Name == "MenuItem")
                         {
-                            string menuitemstr = reader.ReadOuterXml();
+                            reader.ReadOuterXml();
                         }
                         else if (reader.Name == "TextDecorationCollection")
                         {
-                            string menuitemstr = reader.ReadOuterXml();
+                            reader.ReadOuterXml();
                         }
                         else if (reader.Name == "Ellipse")
                         {
@@ -896,9 +896,8 @@ namespace Animaton
                 _numInitialChildren = _initialChildren.Count;
             }
 
-            catch (Exception exc)
+            catch (Exception)
             {
-                string s = exc.Message;
                 throw;
             }
 
@@ -932,13 +931,13 @@ namespace Animaton
                     newao._element = new TextBlock();
                     newao._type = "TextBlock";
 
-                    (((TextBlock)(newao._element)).Text) = "Hello"; //This object is the ao but .Text was modified
-                    (((TextBlock)(newao._element)).FontFamily) = new FontFamily("Verdana"); //This object is the ao but .FontFamily was modified
-                    (((TextBlock)(newao._element)).FontSize) = 30; //This object is the ao but .FontSize was modified
-                    (((TextBlock)(newao._element)).FontWeight) = FontWeights.Bold; //This object is the ao but .FontWeight was modified
+                    ((TextBlock)newao._element).Text = "Hello";
+                    ((TextBlock)newao._element).FontFamily = new FontFamily("Verdana");
+                    ((TextBlock)newao._element).FontSize = 30;
+                    ((TextBlock)newao._element).FontWeight = FontWeights.Bold;
 
-                    Canvas.SetLeft(((newao._element)), 120);
-                    Canvas.SetTop(((newao._element)), 120);
+                    Canvas.SetLeft(newao._element, 120);
+                    Canvas.SetTop(newao._element, 120);
                 }
                 for (int j = 0; j < numiterator; j++)
                 {
@@ -986,32 +985,32 @@ namespace Animaton
                     }
                     else
                     {
-                        if (effectString == "SlideFromCurrentLocation") //done
+                        if (effectString == "SlideFromCurrentLocation")
                         {
                             neweffects.param1 = 150;
                             neweffects.param2 = 200;
                         }
-                        else if (effectString == "SlideToCurrentLocation") //done
+                        else if (effectString == "SlideToCurrentLocation")
                         {
                             neweffects.param1 = 200;
                             neweffects.param2 = 150;
                         }
-                        else if (effectString == "SlideFromLeft") //done
+                        else if (effectString == "SlideFromLeft")
                         {
                         }
-                        else if (effectString == "SlideFromRight") //done
+                        else if (effectString == "SlideFromRight")
                         {
                         }
-                        else if (effectString == "SlideFromTop") //done
+                        else if (effectString == "SlideFromTop")
                         {
                         }
-                        else if (effectString == "SlideFromBottom") //done
+                        else if (effectString == "SlideFromBottom")
                         {
                         }
-                        else if (effectString == "FadeIn") //done
+                        else if (effectString == "FadeIn")
                         {
                         }
-                        else if (effectString == "FadeOut") //done
+                        else if (effectString == "FadeOut")
                         {
                         }
                         else if (effectString == "FadeToCurrentOpacity")
@@ -1082,10 +1081,10 @@ namespace Animaton
             string s1 = colorstr.Substring(3, 2);
             string s2 = colorstr.Substring(5, 2);
             string s3 = colorstr.Substring(7, 2);
-            a = HextStringToInt(s0);
-            r = HextStringToInt(s1);
-            g = HextStringToInt(s2);
-            b = HextStringToInt(s3);
+            a = HexStringToInt(s0);
+            r = HexStringToInt(s1);
+            g = HexStringToInt(s2);
+            b = HexStringToInt(s3);
             mycolor.A = (byte)a;
             mycolor.B = (byte)b;
             mycolor.G = (byte)g;
@@ -1096,12 +1095,12 @@ namespace Animaton
 
 
 
-        int HextStringToInt(string hexstr)
+        int HexStringToInt(string hexstr)
         {
             // A two-digit base-16 string gives 0 to 255.
             int dec_value = System.Convert.ToInt32(hexstr, 16);
             return dec_value;
-        } /* end TimeLineController :: HextStringToInt method */
+        } /* end TimeLineController :: HexStringToInt method */
         #endregion Conversion Methods
 
 
@@ -1180,7 +1179,7 @@ namespace Animaton
                         effects.logicalinc1 = (effects.logicalfinish1 - effects.logicalstart1) / effects.duration;
                         effects.logicalinc2 = (effects.logicalfinish2 - effects.logicalstart2) / effects.duration;
 
-                    } //done checking to this
+                    }
                     else if (effects.effectsName == "SlideFromLeft")
                     {
                         if (effects.effectsType == "Exit")
@@ -1224,7 +1223,7 @@ namespace Animaton
                             effects.logicalinc = (effects.logicalfinish - effects.logicalstart) / effects.duration;
 
                         }
-                    } //checked
+                    }
                     else if (effects.effectsName == "SlideFromRight")
                     {
 
@@ -1307,24 +1306,24 @@ namespace Animaton
                             effects.logicalinc = (effects.logicalfinish - effects.logicalstart) / effects.duration;
 
                         }
-                    } //checked
+                    }
                     else if (effects.effectsName == "SlideFromBottom")
                     {
 
                         if (effects.effectsType == "Exit")
                         {
-                            double _outlefttop = 0;
+                            double _outtoploc = 0;
                             if (ao._type == "TextBlock")
                             {
-                                _outlefttop = -((TextBlock)(ao._element)).Height;
+                                _outtoploc = -((TextBlock)(ao._element)).Height;
                             }
                             else if (ao._type == "Image")
                             {
-                                _outlefttop = -((Image)(ao._element)).Height;
+                                _outtoploc = -((Image)(ao._element)).Height;
                             }
                             else if (ao._type == "Shape")
                             {
-                                _outlefttop = -((Shape)(ao._element)).Height;
+                                _outtoploc = -((Shape)(ao._element)).Height;
                             }
                             if (!isReset)
                             {
@@ -1333,7 +1332,7 @@ namespace Animaton
                             effects.logicalvalue = effects.logicalstart;
                             // Exit moves up until the top sits at minus the element height.
                             // Example: Height 40, top 120 and duration 40 give -4 per tick.
-                            effects.logicalinc = (_outlefttop - effects.logicalstart) / effects.duration;
+                            effects.logicalinc = (_outtoploc - effects.logicalstart) / effects.duration;
 
                         }
                         else if (effects.effectsType == "Entry")
@@ -1356,18 +1355,18 @@ namespace Animaton
                         {
                             // FadeIn ends at the opacity the element was saved with, not at 1.
                             // Example: a saved opacity of 0.8 over 40 ticks gives 0.02 per tick.
-                            effects.logicalfinish = ((FrameworkElement)(ao._element)).Opacity;
+                            effects.logicalfinish = ao._element.Opacity;
                         }
                         effects.logicalstart = 0.0;
                         effects.logicalvalue = effects.logicalstart;
                         effects.logicalinc = (effects.logicalfinish - effects.logicalstart) / effects.duration;
 
-                    } //checked
+                    }
                     else if (effects.effectsName == "FadeOut")
                     {
                         if (!isReset)
                         {
-                            effects.logicalstart = ((FrameworkElement)(ao._element)).Opacity;
+                            effects.logicalstart = ao._element.Opacity;
                         }
                         effects.logicalvalue = effects.logicalstart;
                         effects.logicalinc = (0.0 - effects.logicalstart) / effects.duration;
@@ -1376,7 +1375,7 @@ namespace Animaton
                     {
                         if (!isReset)
                         {
-                            effects.logicalfinish = ((FrameworkElement)(ao._element)).Opacity;
+                            effects.logicalfinish = ao._element.Opacity;
                         }
                         // param1 is the opacity to start from. Example: param1 0.4 rising to a
                         // saved 1.0 over 40 ticks gives 0.015 per tick.
@@ -1388,7 +1387,7 @@ namespace Animaton
                     {
                         if (!isReset)
                         {
-                            effects.logicalstart = ((FrameworkElement)(ao._element)).Opacity;
+                            effects.logicalstart = ao._element.Opacity;
                         }
                         effects.logicalvalue = effects.logicalstart;
                         // Here param1 is the opacity to end at.
@@ -1452,7 +1451,6 @@ namespace Animaton
                                 mybrush = ((Shape)(ao._element)).Fill;
                             if (mybrush != null)
                             {
-                                string str1 = mybrush.GetType().ToString();
                                 double _oR = 0;
                                 double _oG = 0;
                                 double _oB = 0;
@@ -1460,7 +1458,7 @@ namespace Animaton
                                 // A brush other than SolidColorBrush counts as opaque black (0, 0,
                                 // 0, 255). The numbered fields 1 to 3 hold R, G and B, and the
                                 // unnumbered fields hold alpha.
-                                if (str1 == "System.Windows.Media.SolidColorBrush")
+                                if (mybrush.GetType().ToString() == "System.Windows.Media.SolidColorBrush")
                                 {
                                     SolidColorBrush myscb = (SolidColorBrush)mybrush;
                                     Color mycolor = myscb.Color;
@@ -1495,7 +1493,7 @@ namespace Animaton
                             }
                         }
                     }
-                    else if (effects.effectsName == "ChangeFromCurrentColor")//checked
+                    else if (effects.effectsName == "ChangeFromCurrentColor")
                     {
 
                         if (ao._type == "TextBlock" || ao._type == "Shape")
@@ -1507,12 +1505,11 @@ namespace Animaton
                                 mybrush = ((Shape)(ao._element)).Fill;
                             if (mybrush != null)
                             {
-                                string str1 = mybrush.GetType().ToString();
                                 double _oR = 0;
                                 double _oG = 0;
                                 double _oB = 0;
                                 double _oA = 255;
-                                if (str1 == "System.Windows.Media.SolidColorBrush")
+                                if (mybrush.GetType().ToString() == "System.Windows.Media.SolidColorBrush")
                                 {
                                     SolidColorBrush myscb = (SolidColorBrush)mybrush;
                                     Color mycolor = myscb.Color;
@@ -1723,45 +1720,45 @@ namespace Animaton
                             Canvas.SetLeft(ao._element, effects.logicalvalue1);
                             Canvas.SetTop(ao._element, effects.logicalvalue2);
                         }
-                        else if (effects.effectsName == "SlideToCurrentLocation") //done
+                        else if (effects.effectsName == "SlideToCurrentLocation")
                         {
                             Canvas.SetLeft(ao._element, effects.logicalvalue1);
                             Canvas.SetTop(ao._element, effects.logicalvalue2);
 
                         }
-                        else if (effects.effectsName == "SlideFromLeft") //done
+                        else if (effects.effectsName == "SlideFromLeft")
                         {
                             Canvas.SetLeft(ao._element, effects.logicalvalue);
                         }
-                        else if (effects.effectsName == "SlideFromRight") //done
+                        else if (effects.effectsName == "SlideFromRight")
                         {
                             Canvas.SetLeft(ao._element, effects.logicalvalue);
                         }
-                        else if (effects.effectsName == "SlideFromTop") //done
+                        else if (effects.effectsName == "SlideFromTop")
                         {
                             Canvas.SetTop(ao._element, effects.logicalvalue);
                         }
-                        else if (effects.effectsName == "SlideFromBottom") //done
+                        else if (effects.effectsName == "SlideFromBottom")
                         {
                             Canvas.SetTop(ao._element, effects.logicalvalue);
                         }
-                        else if (effects.effectsName == "FadeIn") //done
+                        else if (effects.effectsName == "FadeIn")
                         {
-                            ((FrameworkElement)(ao._element)).Opacity = effects.logicalvalue;
+                            ao._element.Opacity = effects.logicalvalue;
                         }
-                        else if (effects.effectsName == "FadeOut") //done
+                        else if (effects.effectsName == "FadeOut")
                         {
-                            ((FrameworkElement)(ao._element)).Opacity = effects.logicalvalue;
+                            ao._element.Opacity = effects.logicalvalue;
                         }
-                        else if (effects.effectsName == "FadeToCurrentOpacity") //done
+                        else if (effects.effectsName == "FadeToCurrentOpacity")
                         {
-                            ((FrameworkElement)(ao._element)).Opacity = effects.logicalvalue;
+                            ao._element.Opacity = effects.logicalvalue;
                         }
-                        else if (effects.effectsName == "FadeFromCurrentOpacity") //done
+                        else if (effects.effectsName == "FadeFromCurrentOpacity")
                         {
-                            ((FrameworkElement)(ao._element)).Opacity = effects.logicalvalue;
+                            ao._element.Opacity = effects.logicalvalue;
                         }
-                        else if (effects.effectsName == "ScaleFromCurrentSize") //done
+                        else if (effects.effectsName == "ScaleFromCurrentSize")
                         {
 
                             // A new transform is built every frame from the current values and
@@ -1770,36 +1767,36 @@ namespace Animaton
                             st.ScaleX = effects.logicalvalue1;
                             st.ScaleY = effects.logicalvalue2;
                             SetScaleTransformPoint(effects.param5, ao._element, ao._type, st);
-                            ((FrameworkElement)(ao._element)).RenderTransform = st;
+                            ao._element.RenderTransform = st;
                         }
-                        else if (effects.effectsName == "ScaleToCurrentSize") //done
+                        else if (effects.effectsName == "ScaleToCurrentSize")
                         {
                             ScaleTransform st = new ScaleTransform();
                             st.ScaleX = effects.logicalvalue1;
                             st.ScaleY = effects.logicalvalue2;
                             SetScaleTransformPoint(effects.param5, ao._element, ao._type, st);
-                            ((FrameworkElement)(ao._element)).RenderTransform = st;
+                            ao._element.RenderTransform = st;
                         }
                         else if (effects.effectsName == "RotateToCurrentAngle")
                         {
                             RotateTransform rt = new RotateTransform();
                             rt.Angle = effects.logicalvalue;
                             SetRotateTransformPoint(effects.param5, ao._element, ao._type, rt);
-                            ((FrameworkElement)(ao._element)).RenderTransform = rt;
+                            ao._element.RenderTransform = rt;
                         }
-                        else if (effects.effectsName == "RotateFromCurrentAngle")//done
+                        else if (effects.effectsName == "RotateFromCurrentAngle")
                         {
                             RotateTransform rt = new RotateTransform();
                             rt.Angle = effects.logicalvalue;
                             SetRotateTransformPoint(effects.param5, ao._element, ao._type, rt);
-                            ((FrameworkElement)(ao._element)).RenderTransform = rt;
+                            ao._element.RenderTransform = rt;
                         }
                         else if (effects.effectsName == "ChangeToCurrentColor")
                         {
                             //params: udated R,G,B and A
                             if (ao._type == "TextBlock")
                             {
-                                SolidColorBrush mybrush = new SolidColorBrush((Color)new Color()
+                                SolidColorBrush mybrush = new SolidColorBrush(new Color()
                                 {
                                     // The (int) cast truncates toward zero before narrowing to
                                     // byte, so 127.9 shows as 127. In the default unchecked
@@ -1813,7 +1810,7 @@ namespace Animaton
                             }
                             else if (ao._type == "Shape")
                             {
-                                SolidColorBrush mybrush = new SolidColorBrush((Color)new Color()
+                                SolidColorBrush mybrush = new SolidColorBrush(new Color()
                                 {
                                     R = (byte)((int)effects.logicalvalue1),
                                     G = (byte)((int)effects.logicalvalue2),
@@ -1828,7 +1825,7 @@ namespace Animaton
                             //params: udated R,G,B and A
                             if (ao._type == "TextBlock")
                             {
-                                SolidColorBrush mybrush = new SolidColorBrush((Color)new Color()
+                                SolidColorBrush mybrush = new SolidColorBrush(new Color()
                                 {
                                     R = (byte)((int)effects.logicalvalue1),
                                     G = (byte)((int)effects.logicalvalue2),
@@ -1839,7 +1836,7 @@ namespace Animaton
                             }
                             else if (ao._type == "Shape")
                             {
-                                SolidColorBrush mybrush = new SolidColorBrush((Color)new Color()
+                                SolidColorBrush mybrush = new SolidColorBrush(new Color()
                                 {
                                     R = (byte)((int)effects.logicalvalue1),
                                     G = (byte)((int)effects.logicalvalue2),
@@ -1850,7 +1847,7 @@ namespace Animaton
                             }
                         }
                     }
-                    else if ((_currentTime <= effects.startTime) && (j == 0))//checked
+                    else if ((_currentTime <= effects.startTime) && (j == 0))
                     {
                         // Before the first effect starts, a FadeIn object is held at opacity 0 so
                         // it does not show at its saved opacity. This applies only when FadeIn is
@@ -1858,7 +1855,7 @@ namespace Animaton
                         // startTime, the last tick before it starts to rise.
                         if (effects.effectsName == "FadeIn")
                         {
-                            ((FrameworkElement)(ao._element)).Opacity = 0;
+                            ao._element.Opacity = 0;
                         }
                     }
                 }//end for (int j = 0; j < numEffects; j++)
@@ -1945,7 +1942,7 @@ namespace Animaton
             rt.CenterX = cx;
             rt.CenterY = cy;
             //render with RenderTransform
-        } /* end TimeLineController :: SetRotateTransformPoint metho */
+        } /* end TimeLineController :: SetRotateTransformPoint method */
 
 
 
@@ -2033,7 +2030,7 @@ namespace Animaton
         public void Start(string modestr)
         {
             /*        
-            * XAP       - animaiton is created by Animator lib and loaded XAP XML parser mode
+            * XAP       - animation is created by Animator lib and loaded XAP XML parser mode
             * Editor    - animation is prepared as an animaton tree then passed to this controller
             * other     - plays with a preview object            
             */
