@@ -129,9 +129,9 @@ namespace Animaton {
             _timerinc = (int)(1000.0 / FRAMERATE);
 
             //set clipping of the main canvas
-            mainCanvas.Width = (double)_movieWidth;
-            mainCanvas.Height = (double)_movieHeight;
-            Rect rectangle = new Rect(0, 0, (double)_movieWidth, (double)_movieHeight);
+            mainCanvas.Width = _movieWidth;
+            mainCanvas.Height = _movieHeight;
+            Rect rectangle = new Rect(0, 0, _movieWidth, _movieHeight);
             // The clip rectangle matches the canvas size, so slides that start off-stage (negative
             // left, or at _movieWidth) stay hidden until they enter.
             mainClipper.Rect = rectangle;
@@ -241,12 +241,10 @@ namespace Animaton {
         //DuplicateElement
         //param is the element to be duplicated
         public UIElement DuplicateElement(UIElement element) {
-            UIElement uie;
             // A XamlWriter round trip gives a deep copy, but event handlers and bindings are not
             // carried over.
             string XamlOfElement = XamlWriter.Save(element);
-            uie = (UIElement)XamlReader.Parse(XamlOfElement);
-            return uie;
+            return (UIElement)XamlReader.Parse(XamlOfElement);
         }
 
         //InitializeParameters_TranslateFromXML
@@ -639,7 +637,7 @@ namespace Animaton {
                         // its values stay at the Effects defaults.
                         if (curObject._type == "TextBlock" || curObject._type == "Shape") {
 
-                            Brush curBrush = null; ;
+                            Brush curBrush = null;
                             if (curObject._type == "TextBlock") {
                                 curBrush = ((TextBlock)curObject._element).Foreground;
                             }
@@ -691,7 +689,7 @@ namespace Animaton {
                     else if (eff.effectsName == "ChangeFromCurrentColor") {
                         if (curObject._type == "TextBlock" || curObject._type == "Shape") {
 
-                            Brush curBrush = null; ;
+                            Brush curBrush = null;
                             if (curObject._type == "TextBlock") {
                                 curBrush = ((TextBlock)curObject._element).Foreground;
                             }

@@ -64,9 +64,9 @@ namespace Net.PelriNex {
         public Label _duration;
         public Label _transformAt;
         public Grid _mainPreviewGrid;
-        public ComboBox _efectsName;
+        public ComboBox _effectsName;
         public ComboBox _transformAtEntry;
-        public ComboBox _efectsType;
+        public ComboBox _effectsType;
         public Button _colorButton;
         public string currentEffectString = "";
         public int _previewReturnValue = 0;
@@ -75,7 +75,7 @@ namespace Net.PelriNex {
         public Effects _currentEffect;
         public string _effectMode = "AddEffect";
 
-        public List<AnimatableObject> AnimmationTree;
+        public List<AnimatableObject> AnimationTree;
         public AdornerLayer adornerLayer;
         public Shape boundingBox;
 
@@ -125,13 +125,13 @@ namespace Net.PelriNex {
             MenuItem item1 = new MenuItem();
             item1.Width = 180;
             item1.Header = "Bring to Front";
-            item1.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(item1_MouseDown);
+            item1.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(BringToFront_MouseDown);
             this.mainMenu.Items.Add(item1);
 
             MenuItem item2 = new MenuItem();
             item2.Width = 180;
             item2.Header = "Send to Back";
-            item2.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(item2_MouseDown);
+            item2.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(SendToBack_MouseDown);
             this.mainMenu.Items.Add(item2);
 
             m_displayGrid = 0;
@@ -152,7 +152,7 @@ namespace Net.PelriNex {
 
             this.Closing += new System.ComponentModel.CancelEventHandler(MainWindowClose);
 
-           AnimmationTree = new List<AnimatableObject>();
+           AnimationTree = new List<AnimatableObject>();
 
             // Create Effects Menu
             effectsMenu = new ContextMenu();
@@ -184,7 +184,7 @@ namespace Net.PelriNex {
         }
 
         //When we use the back command to the selected element
-        private void item2_MouseDown(object sender, MouseButtonEventArgs e) {
+        private void SendToBack_MouseDown(object sender, MouseButtonEventArgs e) {
             isDirty = 1;
             isMovieDirty = 1;
 
@@ -263,7 +263,7 @@ namespace Net.PelriNex {
         /// then all distinct z-indexes are compacted to 0..n-1 in their existing order. Example:
         /// {0, 2, 5} with the 2 selected becomes {0, 5, 6} and then {0, 1, 2}.
         /// </summary>
-        private void item1_MouseDown(object sender, MouseButtonEventArgs e) {
+        private void BringToFront_MouseDown(object sender, MouseButtonEventArgs e) {
             isDirty = 1;
             isMovieDirty = 1;
 
@@ -518,14 +518,13 @@ namespace Net.PelriNex {
                 // so it moves the view's current position as a side effect.
                 while (list.CurrentItem != null) {
                     if (((TreeViewItem)list.CurrentItem).Name.Equals(objectitemUid)) {
-                    TreeViewItem newTreeViewItem = null;
-                    newTreeViewItem = new TreeViewItem();
+                    TreeViewItem newTreeViewItem = new TreeViewItem();
                     
                     newTreeViewItem.Name = effectUid;
 
                         effect._refString = newTreeViewItem.Name;
 
-                    newTreeViewItem.Header = effect.effectsName; ;
+                    newTreeViewItem.Header = effect.effectsName;
 
                     string effectStartTime = "Start Frame : " + effect.startTime.ToString();
                     string effectDuration = "Duration : " + effect.duration.ToString();
@@ -579,7 +578,7 @@ namespace Net.PelriNex {
 
         /// <summary>
         /// An empty Uid marks a newly drawn or pasted element. It gets "Type_N" from uniqueID, and
-        /// an AnimmationTree entry is made from a copy of it. An element that already has a Uid
+        /// an AnimationTree entry is made from a copy of it. An element that already has a Uid
         /// only gets a tree item, with no new animation entry. Example: with uniqueID 7 a new
         /// rectangle becomes "Rectangle_7" and uniqueID moves to 8.
         /// </summary>
@@ -602,7 +601,7 @@ namespace Net.PelriNex {
                         newTreeViewItem.Name = "Text_" + uniqueID++;
                         newTreeViewItem.Header = "Text";
 
-                        AddAnimmationTreeTextBlock( objectitem );
+                        AddAnimationTreeTextBlock( objectitem );
                     }
                 } else if (objectitem.GetType().ToString() == "System.Windows.Shapes.Rectangle") {
                     if (objectitem.Uid != "") {
@@ -616,7 +615,7 @@ namespace Net.PelriNex {
                         newTreeViewItem.Name = "Rectangle_" + uniqueID++;
                         newTreeViewItem.Header = "Rectangle";
 
-                        AddAnimmationTreeObject( objectitem, "Shape" );
+                        AddAnimationTreeObject( objectitem, "Shape" );
                     }
                 } else if (objectitem.GetType().ToString() == "System.Windows.Shapes.Ellipse") {
                     if (objectitem.Uid != "") {
@@ -629,7 +628,7 @@ namespace Net.PelriNex {
                         newTreeViewItem.Name = "Ellipse_" + uniqueID++;
                         newTreeViewItem.Header = "Ellipse";
 
-                        AddAnimmationTreeObject(objectitem, "Shape");
+                        AddAnimationTreeObject(objectitem, "Shape");
                     }
                 } else if (objectitem.GetType().ToString() == "Net.PelriNex.Studio.ValueObjects.ImageObject") {
                     if (objectitem.Uid != "") {
@@ -645,7 +644,7 @@ namespace Net.PelriNex {
                         newTreeViewItem.Header = "Image";
                         newTreeViewItem.Items.Add("Source : " + ((ImageObject)objectitem).Source.ToString());
 
-                        AddAnimmationTreeObject(objectitem, "Image");
+                        AddAnimationTreeObject(objectitem, "Image");
                     }
                 }
 
@@ -706,7 +705,7 @@ namespace Net.PelriNex {
         }
 
         /// <summary>
-        /// Only the tree UI is reset. AnimmationTree and the canvas are left as they are.
+        /// Only the tree UI is reset. AnimationTree and the canvas are left as they are.
         /// </summary>
         private void resetTree() {
             project.Header = "Untitled Project";
@@ -766,7 +765,7 @@ namespace Net.PelriNex {
                     newTextBox.Width = Math.Abs(mouseLeftDownPoint.X - mouseLeftUpPoint.X);
                     Canvas.SetTop(newTextBox, Math.Min(mouseLeftDownPoint.Y, mouseLeftUpPoint.Y));
                     Canvas.SetLeft(newTextBox, Math.Min(mouseLeftDownPoint.X, mouseLeftUpPoint.X));
-                    // addTreeItem copies the element into AnimmationTree, so its size and position
+                    // addTreeItem copies the element into AnimationTree, so its size and position
                     // must already be set at this point.
                     addTreeItem(newTextBox);
                     selectedObject = newTextBox;
@@ -1173,7 +1172,7 @@ namespace Net.PelriNex {
                 effectsComboBox.BorderBrush = new SolidColorBrush(Colors.Black);
 
                 effectsComboBox.SelectionChanged += new SelectionChangedEventHandler(EffectsChanged);
-                _efectsName = effectsComboBox;
+                _effectsName = effectsComboBox;
 
                 Label buttonLabelEffects = new Label();
                 buttonLabelEffects.Width = 20;
@@ -1212,7 +1211,7 @@ namespace Net.PelriNex {
                 typeComboBox.Visibility = Visibility.Hidden;
 
                 typeComboBox.BorderBrush = new SolidColorBrush(Colors.Black);
-                _efectsType = typeComboBox;
+                _effectsType = typeComboBox;
 
                 mainAnimationParametersPanel.Children.Add(effectsParameterLabel);
                 mainAnimationParametersPanel.Children.Add(effectsComboBox);
@@ -1407,8 +1406,8 @@ namespace Net.PelriNex {
                     // default texts that would otherwise overwrite the stored values.
                     UpdatePreviewUI(effectName);
 
-                    _efectsName.SelectedItem = effect.effectsName;
-                    _efectsType.SelectedItem = effect.effectsType;
+                    _effectsName.SelectedItem = effect.effectsName;
+                    _effectsType.SelectedItem = effect.effectsType;
                     _starttimeEntry.Text = effect.startTime.ToString();
                     _durationEntry.Text = effect.duration.ToString();
 
@@ -1435,8 +1434,8 @@ namespace Net.PelriNex {
 
         public AnimatableObject RetrieveAnimationObject(UIElement element) {
             AnimatableObject ani = null;
-        for (int n = 0; n < AnimmationTree.Count; n++) {
-            ani = AnimmationTree[n];
+        for (int n = 0; n < AnimationTree.Count; n++) {
+            ani = AnimationTree[n];
             if (ani._refString == element.Uid) {
                 return ani;
             }
@@ -1543,7 +1542,7 @@ namespace Net.PelriNex {
                 // so edits made since the objects were created show up in playback.
                 RefreshAnimationTree();
 
-                _timeLineController._initialChildren = AnimmationTree;
+                _timeLineController._initialChildren = AnimationTree;
                 
                 _timeLineController.Start("Editor");
                 isMovieDirty = 0;
@@ -1571,7 +1570,7 @@ namespace Net.PelriNex {
                     SetPlayerBackground( _timeLineController );
                     RefreshAnimationTree();
 
-                    _timeLineController._initialChildren = AnimmationTree;
+                    _timeLineController._initialChildren = AnimationTree;
 
                     _timeLineController.Start("Editor");
                     isMovieDirty = 0;
@@ -1604,8 +1603,8 @@ namespace Net.PelriNex {
         // -- returns true if it does not overlap, false if it does overlap
         private bool CheckInterval(double newstarttime, double newduration) {
             bool noOverlap = true;
-            for (int n = 0; n < AnimmationTree.Count; n++) {
-                AnimatableObject ani = AnimmationTree[n];
+            for (int n = 0; n < AnimationTree.Count; n++) {
+                AnimatableObject ani = AnimationTree[n];
                 if (ani._refString == selectedObject.Uid) {
                     for (int idx = 0; idx < ani._effectsList.Count; idx++) {
                         Effects effect = ani._effectsList[idx];
@@ -1637,13 +1636,13 @@ namespace Net.PelriNex {
         /// </summary>
         private void OK_Click(object sender, RoutedEventArgs e) {
             bool noOverlap = true;
-            double temp1, temp2;
+            double newDuration, newStartTime;
 
             if (_effectMode == "EditEffect") {
-                 double.TryParse(this._starttimeEntry.Text, out temp2);
-                 double.TryParse(this._durationEntry.Text, out temp1);
+                 double.TryParse(this._starttimeEntry.Text, out newStartTime);
+                 double.TryParse(this._durationEntry.Text, out newDuration);
 
-                 bool isNoOverlap = CheckInterval(temp2, temp1);
+                 bool isNoOverlap = CheckInterval(newStartTime, newDuration);
 
                  if (!isNoOverlap) {
                      MessageBox.Show("Another effect is already playing at the current interval. Please enter a Start Frame and Duration that does not overlap with the other effects.", "Note");
@@ -1659,10 +1658,10 @@ namespace Net.PelriNex {
                 return;
             } else {
                 if (newEffect != null && _effectMode == "EditEffect") {
-                    for (int n = 0; n < AnimmationTree.Count; n++) {
-                        int idx = AnimmationTree[n]._effectsList.IndexOf(_currentEffect);
+                    for (int n = 0; n < AnimationTree.Count; n++) {
+                        int idx = AnimationTree[n]._effectsList.IndexOf(_currentEffect);
                         if (idx >= 0) {
-                            AnimmationTree[n]._effectsList[idx] = newEffect;
+                            AnimationTree[n]._effectsList[idx] = newEffect;
                         }
                     }
                     _currentEffect = newEffect;
@@ -1677,8 +1676,8 @@ namespace Net.PelriNex {
             double currentStartTime = newEffect.startTime;
             double currentDuration = newEffect.duration;
 
-            for (int n = 0; n < AnimmationTree.Count; n++) {
-                AnimatableObject ani = AnimmationTree[n];
+            for (int n = 0; n < AnimationTree.Count; n++) {
+                AnimatableObject ani = AnimationTree[n];
                 if (ani._refString == selectedObject.Uid) {
                     for (int idx = 0; idx < ani._effectsList.Count; idx++) {
                         Effects effect = ani._effectsList[idx];
@@ -1745,7 +1744,7 @@ namespace Net.PelriNex {
 
         // Main Function for the creation of an effect to an animatable element;
         public Effects GatherValueCreateEffect( string commandString ) {
-            if (this._efectsName != null) {
+            if (this._effectsName != null) {
                 Effects newEffect;
 
                 if (commandString == "EditEffect") {
@@ -1757,7 +1756,7 @@ namespace Net.PelriNex {
                 }
 
                 // Gather Values
-                string effectsName = (string)this._efectsName.SelectedValue;
+                string effectsName = (string)this._effectsName.SelectedValue;
 
 
         newEffect.effectsName = effectsName;
@@ -1819,16 +1818,16 @@ namespace Net.PelriNex {
                 } else if (effectsName == "SlideFromLeft") {
                     // For the slide-from-edge effects, only the Entry/Exit choice is stored; no
                     // position parameters are kept.
-                    newEffect.effectsType = this._efectsType.Text;
+                    newEffect.effectsType = this._effectsType.Text;
 
                 } else if (effectsName == "SlideFromRight") {
-                    newEffect.effectsType = this._efectsType.Text;
+                    newEffect.effectsType = this._effectsType.Text;
 
                 } else if (effectsName == "SlideFromTop") {
-                    newEffect.effectsType = this._efectsType.Text;
+                    newEffect.effectsType = this._effectsType.Text;
 
                 } else if (effectsName == "SlideFromBottom") {
-                    newEffect.effectsType = this._efectsType.Text;
+                    newEffect.effectsType = this._effectsType.Text;
 
                 } else if (effectsName == "FadeIn") {
                 } else if (effectsName == "FadeOut") {
@@ -1937,8 +1936,8 @@ namespace Net.PelriNex {
         /// instead of returning null.
         /// </summary>
         public void MakePreview() {
-            if (this._efectsName != null) {
-                string effectsName = (string)this._efectsName.SelectedValue;
+            if (this._effectsName != null) {
+                string effectsName = (string)this._effectsName.SelectedValue;
                 TimeLineController previewController = new TimeLineController();
 
                 double temp_1, temp_2;
@@ -1992,16 +1991,16 @@ namespace Net.PelriNex {
                     previewController._previewParam2 = p2;
 
                 } else if (effectsName == "SlideFromLeft") {
-                    previewController._previewEffectsType = this._efectsType.Text;
+                    previewController._previewEffectsType = this._effectsType.Text;
 
                 } else if (effectsName == "SlideFromRight") {
-                    previewController._previewEffectsType = this._efectsType.Text;
+                    previewController._previewEffectsType = this._effectsType.Text;
 
                 } else if (effectsName == "SlideFromTop") {
-                    previewController._previewEffectsType = this._efectsType.Text;
+                    previewController._previewEffectsType = this._effectsType.Text;
 
                 } else if (effectsName == "SlideFromBottom") {
-                    previewController._previewEffectsType = this._efectsType.Text;
+                    previewController._previewEffectsType = this._effectsType.Text;
 
                 } else if (effectsName == "FadeIn") {
                 } else if (effectsName == "FadeOut") {
@@ -2133,8 +2132,8 @@ namespace Net.PelriNex {
             if (previewWindow != null) {
                 this._transformAt.Visibility = Visibility.Hidden;
                 this._transformAtEntry.Visibility = Visibility.Hidden;
-                this._efectsType.Visibility = Visibility.Hidden;
-                this._efectsType.Width = 4;
+                this._effectsType.Visibility = Visibility.Hidden;
+                this._effectsType.Width = 4;
                 this._colorButton.Visibility = Visibility.Hidden;
                 this._colorButton.Width = 1;
 
@@ -2170,8 +2169,8 @@ namespace Net.PelriNex {
                     this._param1Entry.Visibility = Visibility.Hidden;
                     this._param2Entry.Visibility = Visibility.Hidden;
 
-                    this._efectsType.Visibility = Visibility.Visible;
-                    this._efectsType.Width = 60;
+                    this._effectsType.Visibility = Visibility.Visible;
+                    this._effectsType.Width = 60;
 
                 } else if (effectString == "SlideFromRight") {
                     this._param1.Visibility = Visibility.Hidden;
@@ -2179,8 +2178,8 @@ namespace Net.PelriNex {
                     this._param1Entry.Visibility = Visibility.Hidden;
                     this._param2Entry.Visibility = Visibility.Hidden;
 
-                    this._efectsType.Visibility = Visibility.Visible;
-                    this._efectsType.Width = 60;
+                    this._effectsType.Visibility = Visibility.Visible;
+                    this._effectsType.Width = 60;
 
                 } else if (effectString == "SlideFromTop") {
                     this._param1.Visibility = Visibility.Hidden;
@@ -2188,8 +2187,8 @@ namespace Net.PelriNex {
                     this._param1Entry.Visibility = Visibility.Hidden;
                     this._param2Entry.Visibility = Visibility.Hidden;
 
-                    this._efectsType.Visibility = Visibility.Visible;
-                    this._efectsType.Width = 60;
+                    this._effectsType.Visibility = Visibility.Visible;
+                    this._effectsType.Width = 60;
 
                 } else if (effectString == "SlideFromBottom") {
                     this._param1.Visibility = Visibility.Hidden;
@@ -2197,8 +2196,8 @@ namespace Net.PelriNex {
                     this._param1Entry.Visibility = Visibility.Hidden;
                     this._param2Entry.Visibility = Visibility.Hidden;
 
-                    this._efectsType.Visibility = Visibility.Visible;
-                    this._efectsType.Width = 60;
+                    this._effectsType.Visibility = Visibility.Visible;
+                    this._effectsType.Width = 60;
 
                 } else if (effectString == "FadeIn") {
                     this._param1.Visibility = Visibility.Hidden;
@@ -2423,17 +2422,13 @@ namespace Net.PelriNex {
         /// original. Event handlers do not carry across this round trip.
         /// </summary>
         public UIElement MakeElementCopy(UIElement element) {
-            UIElement o;   // the object copy
-
             string s = XamlWriter.Save(element); // convert Element object to a string
-            o = (UIElement)XamlReader.Parse(s);   // create object from string (this is the copy)
-
-            return o;
+            return (UIElement)XamlReader.Parse(s);   // create object from string (this is the copy)
         }
 
         public void RefreshAnimationTree() {
-            for (int n = 0; n < AnimmationTree.Count; n++) {
-                AnimatableObject ani = AnimmationTree[n];
+            for (int n = 0; n < AnimationTree.Count; n++) {
+                AnimatableObject ani = AnimationTree[n];
                 ani._element = RefreshElement(ani);
             }
         }
@@ -2492,10 +2487,10 @@ namespace Net.PelriNex {
         /// harm.
         /// </summary>
         public void DeleteAnimationTreeElement(UIElement objectitem) {
-            for (int n = 0; n < AnimmationTree.Count; n++) {
-                AnimatableObject ani = AnimmationTree[n];
+            for (int n = 0; n < AnimationTree.Count; n++) {
+                AnimatableObject ani = AnimationTree[n];
                 if (ani._refString == objectitem.Uid) {
-                    AnimmationTree.Remove(ani);
+                    AnimationTree.Remove(ani);
                     return;
                 }
             }
@@ -2505,30 +2500,28 @@ namespace Net.PelriNex {
         /// The AnimatableObject holds a copy of the element taken at this moment.
         /// RefreshAnimationTree replaces that copy before playback.
         /// </summary>
-        public AnimatableObject AddAnimmationTreeObject(UIElement objectitem, string typeString) {
+        public AnimatableObject AddAnimationTreeObject(UIElement objectitem, string typeString) {
             AnimatableObject ani = new AnimatableObject();
-            UIElement element;
-            element = MakeElementCopy(objectitem);
+            UIElement element = MakeElementCopy(objectitem);
 
             ani._element = element;
             ani._type = typeString;
             ani._effectsList = new List<Effects>();
             ani._refString = objectitem.Uid;
-            AnimmationTree.Add(ani);
+            AnimationTree.Add(ani);
 
             return ani;
         }
 
-        public AnimatableObject AddAnimmationTreeTextBlock(UIElement objectitem) {
+        public AnimatableObject AddAnimationTreeTextBlock(UIElement objectitem) {
             AnimatableObject ani = new AnimatableObject();
-            TextBlock element;
-            element = MakeCopyTextBox(objectitem);
+            TextBlock element = MakeCopyTextBox(objectitem);
 
             ani._element = element;
             ani._type = "TextBlock";
             ani._effectsList = new List<Effects>();
             ani._refString = objectitem.Uid;
-            AnimmationTree.Add(ani);
+            AnimationTree.Add(ani);
 
             return ani;
 
@@ -2559,8 +2552,8 @@ namespace Net.PelriNex {
                 return;
             }
 
-            for (int n = 0; n < AnimmationTree.Count; n++) {
-                AnimatableObject ani = AnimmationTree[n];
+            for (int n = 0; n < AnimationTree.Count; n++) {
+                AnimatableObject ani = AnimationTree[n];
                 if (ani._refString == selectedEffectTreeParentItem.Name) {
                     for (int idx = 0; idx < ani._effectsList.Count; idx++) {
                         Effects effect = ani._effectsList[idx];
@@ -3036,7 +3029,7 @@ namespace Net.PelriNex {
 
                 mainScrollViewer.Content = fixedPage;
 
-            AnimmationTree.Clear();
+            AnimationTree.Clear();
 
             if (isPlayerBuilt) {
                 isPlayerBuilt = false;

@@ -156,9 +156,9 @@ namespace Net.PelriNex.Studio.Container.Controller
                         // The tree is refreshed before it is read, so the export reflects the current
                         // page.
                         this.mainWindow.RefreshAnimationTree();
-                        for (int i = 0; i < this.mainWindow.AnimmationTree.Count; i++)
+                        for (int i = 0; i < this.mainWindow.AnimationTree.Count; i++)
                         {
-                            Animaton.AnimatableObject itemvalue = this.mainWindow.AnimmationTree[i];
+                            Animaton.AnimatableObject itemvalue = this.mainWindow.AnimationTree[i];
                             System.Windows.Markup.XamlWriter.Save(itemvalue, xmlObjectReader);
 
                             xmlObjectReader.WriteStartElement("Separator");
@@ -236,9 +236,9 @@ namespace Net.PelriNex.Studio.Container.Controller
                         // Images are packed after the fixed parts, and the background image goes
                         // first. Items whose _type is exactly "Image" are assumed to carry an
                         // ImageObject element.
-                        for (int i = 0; i < this.mainWindow.AnimmationTree.Count; i++)
+                        for (int i = 0; i < this.mainWindow.AnimationTree.Count; i++)
                         {
-                            Animaton.AnimatableObject itemvalue = this.mainWindow.AnimmationTree[i];
+                            Animaton.AnimatableObject itemvalue = this.mainWindow.AnimationTree[i];
 
                             if (itemvalue._type == "Image")
                             {
@@ -272,7 +272,7 @@ namespace Net.PelriNex.Studio.Container.Controller
             }
             catch (Exception Expt)
             {
-                System.Windows.Forms.MessageBox.Show("Error Creating XAP File : " + Expt.Message.ToString());
+                System.Windows.Forms.MessageBox.Show("Error Creating XAP File : " + Expt.Message);
             }
 
 

@@ -79,7 +79,7 @@ namespace Net.PelriNex.Studio.Container.Controller
                 using (FileStream fs = System.IO.File.Open(fn, FileMode.Open, FileAccess.Read))
                 using (XmlReader mReader = XmlReader.Create(fs))
                 {
-                    mainWindow.AnimmationTree.Clear();
+                    mainWindow.AnimationTree.Clear();
                     AnimatableObject animatable = null;
                     while (mReader.Read())
                     {
@@ -177,7 +177,7 @@ namespace Net.PelriNex.Studio.Container.Controller
                             string m = mReader.ReadOuterXml();
                             AnimatableObject animatableObject = (AnimatableObject)ParseProjectXaml(m);
                             animatableObject._element = mainWindow.RefreshElement(animatableObject);
-                            mainWindow.AnimmationTree.Add(animatableObject);
+                            mainWindow.AnimationTree.Add(animatableObject);
                             animatable = animatableObject;
                             mainWindow.isMovieDirty = 1;
                         }
@@ -205,7 +205,7 @@ namespace Net.PelriNex.Studio.Container.Controller
             }
             catch (Exception e)
             {
-                MessageBox.Show("Error in loading File : " + e.Message.ToString());
+                MessageBox.Show("Error in loading File : " + e.Message);
             }
         }
 

@@ -96,9 +96,9 @@ namespace Net.PelriNex.Studio.Container.Controller
                         // Write the animation tree to disk
                         //
                         mainWindow.RefreshAnimationTree();
-                        for (int i = 0; i < mainWindow.AnimmationTree.Count; i++)
+                        for (int i = 0; i < mainWindow.AnimationTree.Count; i++)
                         {
-                            AnimatableObject animatable = mainWindow.AnimmationTree[i];
+                            AnimatableObject animatable = mainWindow.AnimationTree[i];
                             XamlWriter.Save(animatable, mWriter);
                             mWriter.WriteStartElement("Separator");
                             mWriter.WriteEndElement();
@@ -129,7 +129,7 @@ namespace Net.PelriNex.Studio.Container.Controller
             }
             catch (Exception e)
             {
-                System.Windows.Forms.MessageBox.Show("Error saving Project File : " + e.Message.ToString());
+                System.Windows.Forms.MessageBox.Show("Error saving Project File : " + e.Message);
             }
 
             
