@@ -65,9 +65,9 @@ namespace Net.PelriNex.Studio.Container.Controller
                 // files.
                 if (this.imgNameCounter > 10000) this.imgNameCounter = 0;
                 imgNames.Add(fileName);
-                Uri resourceObjUri17 = new Uri(sourcePath, UriKind.Relative);
+                Uri imageUri = new Uri(sourcePath, UriKind.Relative);
                 // The part URI is "/" + file name, so all images land flat at the package root.
-                PackagePart imageUrlPart = zippackage.CreatePart(resourceObjUri17, "");
+                PackagePart imageUrlPart = zippackage.CreatePart(imageUri, "");
                 this.AddFile(imgPath, imageUrlPart.GetStream());
                 // The temporary copy is removed as soon as its bytes have been streamed into the
                 // part.
@@ -86,12 +86,12 @@ namespace Net.PelriNex.Studio.Container.Controller
                 dialog.InitialDirectory = @"C:\";
                 // The program folder is resolved whether or not the dialog was confirmed. Only a
                 // confirmed dialog continues.
-                Nullable<bool> Dialogresult = dialog.ShowDialog();
+                Nullable<bool> dialogResult = dialog.ShowDialog();
                 System.Reflection.Assembly executing = System.Reflection.Assembly.GetExecutingAssembly();
                 string exeLocation = executing.Location;
                 programDir = System.IO.Path.GetDirectoryName(exeLocation);
 
-                if (Dialogresult == true)
+                if (dialogResult == true)
                 {
 
 
@@ -119,12 +119,12 @@ namespace Net.PelriNex.Studio.Container.Controller
                     // The stream and writer are closed however the export ends, so the file is not
                     // left locked.
                     using (System.IO.FileStream outfilestream = System.IO.File.Open(xmlfile, System.IO.FileMode.Create))
-                    using (XmlWriter xmlObjectReader = XmlWriter.Create(outfilestream))
+                    using (XmlWriter xmlObjectWriter = XmlWriter.Create(outfilestream))
                     {
 
-                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                        xmlObjectReader.WriteStartElement("PelriNexAnimation");
-                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                        xmlObjectWriter.WriteWhitespace(Environment.NewLine);
+                        xmlObjectWriter.WriteStartElement("PelriNexAnimation");
+                        xmlObjectWriter.WriteWhitespace(Environment.NewLine);
                         movieparameters = new MovieParameters();
                         movieparameters.UniqueIDCounter = this.mainWindow.uniqueID;
                         movieparameters.FrameRate = this.mainWindow.framerate;
@@ -141,17 +141,17 @@ namespace Net.PelriNex.Studio.Container.Controller
                         {
                             movieparameters.BackgroundBrush = null;
                         }
-                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                        xmlObjectWriter.WriteWhitespace(Environment.NewLine);
                         // The document is a flat sequence of XAML fragments separated by empty
                         // Separator elements: parameters first, then for each item the item, its
                         // element and its effects. The reader has to rely on this order and on the
                         // separators.
-                        System.Windows.Markup.XamlWriter.Save(movieparameters, xmlObjectReader);
+                        System.Windows.Markup.XamlWriter.Save(movieparameters, xmlObjectWriter);
 
-                        xmlObjectReader.WriteStartElement("Separator");
-                        xmlObjectReader.WriteEndElement();
-                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                        xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                        xmlObjectWriter.WriteStartElement("Separator");
+                        xmlObjectWriter.WriteEndElement();
+                        xmlObjectWriter.WriteWhitespace(Environment.NewLine);
+                        xmlObjectWriter.WriteWhitespace(Environment.NewLine);
 
                         // The tree is refreshed before it is read, so the export reflects the current
                         // page.
@@ -159,35 +159,35 @@ namespace Net.PelriNex.Studio.Container.Controller
                         for (int i = 0; i < this.mainWindow.AnimationTree.Count; i++)
                         {
                             Animaton.AnimatableObject itemvalue = this.mainWindow.AnimationTree[i];
-                            System.Windows.Markup.XamlWriter.Save(itemvalue, xmlObjectReader);
+                            System.Windows.Markup.XamlWriter.Save(itemvalue, xmlObjectWriter);
 
-                            xmlObjectReader.WriteStartElement("Separator");
-                            xmlObjectReader.WriteEndElement();
-                            xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                            xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                            System.Windows.Markup.XamlWriter.Save(itemvalue._element, xmlObjectReader);
+                            xmlObjectWriter.WriteStartElement("Separator");
+                            xmlObjectWriter.WriteEndElement();
+                            xmlObjectWriter.WriteWhitespace(Environment.NewLine);
+                            xmlObjectWriter.WriteWhitespace(Environment.NewLine);
+                            System.Windows.Markup.XamlWriter.Save(itemvalue._element, xmlObjectWriter);
 
-                            xmlObjectReader.WriteStartElement("Separator");
-                            xmlObjectReader.WriteEndElement();
-                            xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                            xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                            xmlObjectWriter.WriteStartElement("Separator");
+                            xmlObjectWriter.WriteEndElement();
+                            xmlObjectWriter.WriteWhitespace(Environment.NewLine);
+                            xmlObjectWriter.WriteWhitespace(Environment.NewLine);
 
                             for (int j = 0; j < itemvalue._effectsList.Count; j++)
                             {
-                                Animaton.Effects keyframeVO = itemvalue._effectsList[j];
+                                Animaton.Effects effects = itemvalue._effectsList[j];
 
-                                System.Windows.Markup.XamlWriter.Save(keyframeVO, xmlObjectReader);
+                                System.Windows.Markup.XamlWriter.Save(effects, xmlObjectWriter);
 
-                                xmlObjectReader.WriteStartElement("Separator");
-                                xmlObjectReader.WriteEndElement();
-                                xmlObjectReader.WriteWhitespace(Environment.NewLine);
-                                xmlObjectReader.WriteWhitespace(Environment.NewLine);
+                                xmlObjectWriter.WriteStartElement("Separator");
+                                xmlObjectWriter.WriteEndElement();
+                                xmlObjectWriter.WriteWhitespace(Environment.NewLine);
+                                xmlObjectWriter.WriteWhitespace(Environment.NewLine);
                             }
                         }
                         // The XML must be closed and flushed before it is copied into the package
                         // below, or the part would receive a truncated file.
-                        xmlObjectReader.WriteEndElement();
-                        xmlObjectReader.Close();
+                        xmlObjectWriter.WriteEndElement();
+                        xmlObjectWriter.Close();
                         outfilestream.Close();
                     }
 
@@ -210,10 +210,10 @@ namespace Net.PelriNex.Studio.Container.Controller
                     {
 
                         Uri appdllSourceFile = new Uri(@"/Animaton.dll", UriKind.Relative);
-                        PackagePart defPart = zippackage.CreatePart(appdllSourceFile, "");
+                        PackagePart dllPart = zippackage.CreatePart(appdllSourceFile, "");
 
                         Uri appManifestSourceFile = new Uri(@"/AppManifest.xaml", UriKind.Relative);
-                        PackagePart defPart1 = zippackage.CreatePart(appManifestSourceFile, "");
+                        PackagePart manifestPart = zippackage.CreatePart(appManifestSourceFile, "");
 
                         Uri xmlFileUri = new Uri(@"/Animaton.xml", UriKind.Relative);
                         PackagePart xmlPackagePart = zippackage.CreatePart(xmlFileUri, "");
@@ -224,8 +224,8 @@ namespace Net.PelriNex.Studio.Container.Controller
                         // The copies keep a read-only attribute, which would stop their deletion.
                         System.IO.File.SetAttributes(appdllSrcFile, FileAttributes.Normal);
                         System.IO.File.SetAttributes(appManifestSrcFile, FileAttributes.Normal);
-                        this.AddFile(appdllSrcFile, defPart.GetStream());
-                        this.AddFile(appManifestSrcFile, defPart1.GetStream());
+                        this.AddFile(appdllSrcFile, dllPart.GetStream());
+                        this.AddFile(appManifestSrcFile, manifestPart.GetStream());
                         this.AddFile(xmlfile, xmlPackagePart.GetStream());
 
                         if (this.mainWindow.backgroundImageSrc != null)
@@ -242,7 +242,7 @@ namespace Net.PelriNex.Studio.Container.Controller
 
                             if (itemvalue._type == "Image")
                             {
-                                Net.PelriNex.Studio.ValueObjects.ImageObject imgObj = (Net.PelriNex.Studio.ValueObjects.ImageObject)(object)itemvalue._element;
+                                Net.PelriNex.Studio.ValueObjects.ImageObject imgObj = (ImageObject)itemvalue._element;
                                 AddImageSourcePath(imgObj.Source, zippackage, selectedDir);
                             }
                         }
@@ -291,12 +291,12 @@ namespace Net.PelriNex.Studio.Container.Controller
             System.Byte[] buffer = new byte[32768];
             int start = 0;
             int bytecount = 0;
-            bytecount = br.Read(buffer, start, 32768);
+            bytecount = br.Read(buffer, start, buffer.Length);
 
             while (bytecount > 0)
             {
                 bw.Write(buffer, start, bytecount);
-                bytecount = br.Read(buffer, start, 32768);
+                bytecount = br.Read(buffer, start, buffer.Length);
             }
             bw.Close();
             br.Close();

@@ -73,10 +73,9 @@ namespace Net.PelriNex.Studio.Container.Controller
 
 
 
-                string fn = filename;
                 // The file is only read, and the stream and reader are closed however the load
                 // ends.
-                using (FileStream fs = System.IO.File.Open(fn, FileMode.Open, FileAccess.Read))
+                using (FileStream fs = System.IO.File.Open(filename, FileMode.Open, FileAccess.Read))
                 using (XmlReader mReader = XmlReader.Create(fs))
                 {
                     mainWindow.AnimationTree.Clear();

@@ -43,10 +43,9 @@ namespace Net.PelriNex.Studio.Container.Controller
                 {
                     filename = filedialog.FileName;
 
-                    string fn = filename;
                     // The stream and writer are closed however the save ends, so the file is not left
                     // locked.
-                    using (FileStream fs = System.IO.File.Open(fn, FileMode.Create))
+                    using (FileStream fs = System.IO.File.Open(filename, FileMode.Create))
                     using (XmlWriter mWriter = XmlWriter.Create(fs))
                     {
                         mWriter.WriteWhitespace(Environment.NewLine);

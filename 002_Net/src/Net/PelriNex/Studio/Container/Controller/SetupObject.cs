@@ -35,25 +35,25 @@ namespace Net.PelriNex.Studio.Container.Controller
                 if (mainWindow.selectedObject.GetType().ToString() == "Net.PelriNex.Studio.ValueObjects.TextBoxObject")
                 {
                     TextBoxObject textbox = (TextBoxObject)mainWindow.selectedObject;
-                    if (((TextBoxObject)mainWindow.selectedObject).FontWeight == FontWeights.Bold)
+                    if (textbox.FontWeight == FontWeights.Bold)
                         mainWindow.Bold.IsChecked = true;
                     else
                         mainWindow.Bold.IsChecked = false;
 
-                    if (((TextBoxObject)mainWindow.selectedObject).FontStyle == FontStyles.Italic)
+                    if (textbox.FontStyle == FontStyles.Italic)
                         mainWindow.Italic.IsChecked = true;
                     else
                         mainWindow.Italic.IsChecked = false;
 
-                    if (((TextBoxObject)mainWindow.selectedObject).TextDecorations == TextDecorations.Underline)
+                    if (textbox.TextDecorations == TextDecorations.Underline)
                         mainWindow.Underline.IsChecked = true;
                     else
                         mainWindow.Underline.IsChecked = false;
 
                     // Font family and size are copied as text, e.g. a size of 12 shows as "12".
                     mainWindow.updatingUI = 1;
-                    mainWindow.fontComboBox.Text = ((TextBoxObject)mainWindow.selectedObject).FontFamily.ToString();
-                    mainWindow.fontSizeComboBox.Text = ((TextBoxObject)mainWindow.selectedObject).FontSize.ToString();
+                    mainWindow.fontComboBox.Text = textbox.FontFamily.ToString();
+                    mainWindow.fontSizeComboBox.Text = textbox.FontSize.ToString();
                     mainWindow.updatingUI = 0;
 
                 }

@@ -25,7 +25,7 @@ namespace Net.PelriNex.Studio.Container.Controller
             // zoomValue is a scale factor, so adding 10 as a percentage raises it by 0.1, e.g. 1.0
             // becomes 110, then 1.1.
             zoomValue = mainWindow.zoomValue * 100 + 10;
-            Debug.WriteLine((object)zoomValue);
+            Debug.WriteLine(zoomValue);
             systemZoomValue = zoomValue / 100;
             // A step that would reach a scale of 2 or more is ignored and the page keeps its
             // current zoom.

@@ -22,9 +22,9 @@ namespace Net.PelriNex.Studio.Container.Controller
             Debug.WriteLine("Zoom Out Action");
             double zoomValue;
             double newZoom = 1;
-                zoomValue = mainWindow.zoomValue * 100 - 10;
+            zoomValue = mainWindow.zoomValue * 100 - 10;
             Debug.WriteLine(zoomValue);
-            newZoom = (double)zoomValue / 100.0;
+            newZoom = zoomValue / 100.0;
             if (newZoom > 0.1)
             {
                 mainWindow.zoomValue = newZoom;

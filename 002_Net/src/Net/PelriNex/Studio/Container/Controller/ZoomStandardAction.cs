@@ -20,18 +20,18 @@ namespace Net.PelriNex.Studio.Container.Controller
         {
             Debug.WriteLine("Zoom Standard Action");
 
-            double doubleValue;
-            double conValue = 1;
+            double zoomPercent;
+            double newZoom = 1;
 
             // Zoom is reset to 1, so the percent round trip gives 1 * 100 / 100 = 1 and the page
             // is drawn at its natural size.
             mainWindow.zoomValue = 1;
-            doubleValue = mainWindow.zoomValue * 100;
+            zoomPercent = mainWindow.zoomValue * 100;
 
-            Debug.WriteLine(doubleValue);
-            conValue = doubleValue / 100;
+            Debug.WriteLine(zoomPercent);
+            newZoom = zoomPercent / 100;
 
-            mainWindow.fixedPage.LayoutTransform = new ScaleTransform(conValue, conValue);
+            mainWindow.fixedPage.LayoutTransform = new ScaleTransform(newZoom, newZoom);
         }
     }
 }
