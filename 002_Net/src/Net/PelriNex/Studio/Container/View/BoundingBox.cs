@@ -119,7 +119,6 @@ namespace Net.PelriNex.Studio.Container.View
             FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
             Thumb tempThumb = senderobj as Thumb;
             if (adornedElement == null || tempThumb == null) return;
-            FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
             // ensure we are valid sizes
             EnsureSizeIsValid(adornedElement);
@@ -128,16 +127,16 @@ namespace Net.PelriNex.Studio.Container.View
             double oldTop = Canvas.GetTop(adornedElement);
             // This is the bottom edge's coordinate, not a height. With Top = 20 and Height = 50,
             // the last pixel row is 69.
-            double oldheight = oldTop + adornedElement.Height - 1.0;
+            double oldBottom = oldTop + adornedElement.Height - 1.0;
             // Snaps the bottom edge to the grid, then takes the difference from the old edge as
             // the height change. With snapping off, the raw drag delta passes through.
-            double newTop = this.SnapPosAdd(oldheight, args.VerticalChange);
-            double vAdj = this.SnapSubtractChanges(newTop, oldheight, args.VerticalChange);
+            double newBottom = this.SnapPosAdd(oldBottom, args.VerticalChange);
+            double vAdj = this.SnapSubtractChanges(newBottom, oldBottom, args.VerticalChange);
             // right side
             double oldLeft = Canvas.GetLeft(adornedElement);
-            double oldright = oldLeft + adornedElement.Width - 1.0;
-            double newRight = this.SnapPosAdd(oldright, args.HorizontalChange);
-            double hAdj = this.SnapSubtractChanges(newRight, oldright, args.HorizontalChange);
+            double oldRight = oldLeft + adornedElement.Width - 1.0;
+            double newRight = this.SnapPosAdd(oldRight, args.HorizontalChange);
+            double hAdj = this.SnapSubtractChanges(newRight, oldRight, args.HorizontalChange);
 
             // The thumb's desired size is the lower bound, so the item can never shrink smaller
             // than one handle.
@@ -151,7 +150,6 @@ namespace Net.PelriNex.Studio.Container.View
             FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
             Thumb tempThumb = senderobj as Thumb;
             if (adornedElement == null || tempThumb == null) return;
-            FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
             EnsureSizeIsValid(adornedElement);
 
@@ -165,9 +163,9 @@ namespace Net.PelriNex.Studio.Container.View
 
             // bottom side
             double oldTop = Canvas.GetTop(adornedElement);
-            double oldheight = oldTop + adornedElement.Height - 1.0;
-            double newTop = this.SnapPosAdd(oldheight, args.VerticalChange);
-            double vAdj = this.SnapSubtractChanges(newTop, oldheight, args.VerticalChange);
+            double oldBottom = oldTop + adornedElement.Height - 1.0;
+            double newBottom = this.SnapPosAdd(oldBottom, args.VerticalChange);
+            double vAdj = this.SnapSubtractChanges(newBottom, oldBottom, args.VerticalChange);
 
             // The left edge moves, so the width must shrink by the same amount for the right edge
             // to stay put.
@@ -193,15 +191,14 @@ namespace Net.PelriNex.Studio.Container.View
             FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
             Thumb tempThumb = senderobj as Thumb;
             if (adornedElement == null || tempThumb == null) return;
-            FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
             EnsureSizeIsValid(adornedElement);
 
             // right side
             double oldLeft = Canvas.GetLeft(adornedElement);
-            double oldright = oldLeft + adornedElement.Width - 1.0;
-            double newRight = this.SnapPosAdd(oldright, args.HorizontalChange);
-            double hAdj = this.SnapSubtractChanges(newRight, oldright, args.HorizontalChange);
+            double oldRight = oldLeft + adornedElement.Width - 1.0;
+            double newRight = this.SnapPosAdd(oldRight, args.HorizontalChange);
+            double hAdj = this.SnapSubtractChanges(newRight, oldRight, args.HorizontalChange);
 
             // top side
             double oldTop = Canvas.GetTop(adornedElement);
@@ -272,15 +269,14 @@ namespace Net.PelriNex.Studio.Container.View
             FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
             Thumb tempThumb = senderobj as Thumb;
             if (adornedElement == null || tempThumb == null) return;
-            FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
             EnsureSizeIsValid(adornedElement);
 
             // right side
             double oldLeft = Canvas.GetLeft(adornedElement);
-            double oldright = oldLeft + adornedElement.Width - 1.0;
-            double newRight = this.SnapPosAdd(oldright, args.HorizontalChange);
-            double hAdj = this.SnapSubtractChanges(newRight, oldright, args.HorizontalChange);
+            double oldRight = oldLeft + adornedElement.Width - 1.0;
+            double newRight = this.SnapPosAdd(oldRight, args.HorizontalChange);
+            double hAdj = this.SnapSubtractChanges(newRight, oldRight, args.HorizontalChange);
 
             adornedElement.Width = Math.Max(adornedElement.Width + hAdj, tempThumb.DesiredSize.Width);
 
@@ -296,9 +292,9 @@ namespace Net.PelriNex.Studio.Container.View
 
             // bottom side
             double oldTop = Canvas.GetTop(adornedElement);
-            double oldheight = oldTop + adornedElement.Height - 1.0;
-            double newTop = this.SnapPosAdd(oldheight, args.VerticalChange);
-            double vAdj = this.SnapSubtractChanges(newTop, oldheight, args.VerticalChange);
+            double oldBottom = oldTop + adornedElement.Height - 1.0;
+            double newBottom = this.SnapPosAdd(oldBottom, args.VerticalChange);
+            double vAdj = this.SnapSubtractChanges(newBottom, oldBottom, args.VerticalChange);
 
             // Top is restored unchanged. Only Height changes for a bottom-side drag.
             Canvas.SetTop(adornedElement, oldTop);
@@ -366,7 +362,6 @@ namespace Net.PelriNex.Studio.Container.View
             FrameworkElement adornedElement = this.AdornedElement as FrameworkElement;
             Thumb tempThumb = senderobj as Thumb;
             if (adornedElement == null || tempThumb == null) return;
-            FrameworkElement parentElement = adornedElement.Parent as FrameworkElement;
 
             double oldLeft = Canvas.GetLeft(adornedElement);
             double oldTop = Canvas.GetTop(adornedElement);
@@ -425,11 +420,11 @@ namespace Net.PelriNex.Studio.Container.View
         /// With snapping on, this returns the distance from the second argument to the snapped
         /// position. With snapping off, it returns the second argument itself.
         /// </summary>
-        private double SnapAddChanges(double adjustedPos, double orginalChange)
+        private double SnapAddChanges(double adjustedPos, double originalPos)
         {
-            double Chg = orginalChange;
+            double Chg = originalPos;
             if (_snapToGrid == 1)
-                Chg = adjustedPos - orginalChange;
+                Chg = adjustedPos - originalPos;
             return Chg;
         }
 
@@ -437,9 +432,9 @@ namespace Net.PelriNex.Studio.Container.View
         /// With snapping on, this returns the snapped position minus the original position. With
         /// snapping off, it returns the raw drag delta.
         /// </summary>
-        private double SnapSubtractChanges(double adjustedPos, double originalPos, double orginalChange)
+        private double SnapSubtractChanges(double adjustedPos, double originalPos, double originalChange)
         {
-            double Chg = orginalChange;
+            double Chg = originalChange;
             if (_snapToGrid == 1)
                 Chg = adjustedPos - originalPos;
             return Chg;
@@ -451,22 +446,22 @@ namespace Net.PelriNex.Studio.Container.View
         /// 27/10 = 2 with remainder 7 &gt;= 5, so the result is 20 - 2.5 + 10 = 27.5. A target of
         /// 22 gives 17.5.
         /// </summary>
-        private double SnapPosAdd(double orginalPos, double argchange)
+        private double SnapPosAdd(double originalPos, double argchange)
         {
             double adjSize = 1.5+1;
             // The target is truncated toward zero before rounding. For negative targets, the
             // integer division and remainder are also taken toward zero.
-            int Orginal = (int)(orginalPos + argchange);
-            double NewPos = orginalPos + argchange;
+            int Original = (int)(originalPos + argchange);
+            double NewPos = originalPos + argchange;
             if (_snapToGrid == 1)
             {
                 // This is half the grid pitch, used as the rounding threshold, not the snap size
                 // itself. With an odd pitch of 9, the threshold is 4.
-                int snapSize = _snapSize / 2;
-                int orginalPosMulByGridSize = (Orginal / _snapSize);
-                int ModulusScope = Orginal % _snapSize;
-                NewPos = (orginalPosMulByGridSize * _snapSize)-adjSize;
-                if (ModulusScope >= snapSize)
+                int halfSnapSize = _snapSize / 2;
+                int originalPosMulByGridSize = (Original / _snapSize);
+                int ModulusScope = Original % _snapSize;
+                NewPos = (originalPosMulByGridSize * _snapSize)-adjSize;
+                if (ModulusScope >= halfSnapSize)
                 {
                     NewPos += _snapSize;
                 }
@@ -474,18 +469,18 @@ namespace Net.PelriNex.Studio.Container.View
             return NewPos;
         }
 
-        private double SnapPosSubtract(double orginalPos, double argchange)
+        private double SnapPosSubtract(double originalPos, double argchange)
         {
             double adjSize = 1.5+1;
-            int Orginal = (int)(orginalPos - argchange);
-            double NewPos = orginalPos - argchange;
+            int Original = (int)(originalPos - argchange);
+            double NewPos = originalPos - argchange;
             if (_snapToGrid == 1)
             {
-                int snapSize = _snapSize / 2;
-                int orginalPosMulByGridSize = (Orginal / _snapSize);
-                int ModulusScope = Orginal % _snapSize;
-                NewPos = (orginalPosMulByGridSize * _snapSize) - adjSize;
-                if (ModulusScope >= snapSize)
+                int halfSnapSize = _snapSize / 2;
+                int originalPosMulByGridSize = (Original / _snapSize);
+                int ModulusScope = Original % _snapSize;
+                NewPos = (originalPosMulByGridSize * _snapSize) - adjSize;
+                if (ModulusScope >= halfSnapSize)
                 {
                     NewPos += _snapSize;
                 }
@@ -574,7 +569,6 @@ namespace Net.PelriNex.Studio.Container.View
 
         private void CreateMoverThumbs(ref Thumb moverThumb, Cursor customizedCursor)
         {
-            UIElement adornedObj = this.AdornedElement;
             if (moverThumb != null) return;
             moverThumb = new Thumb();
             moverThumb.Cursor = customizedCursor;
