@@ -30,25 +30,25 @@ namespace Net.PelriNex
             buttonImage.IsEnabled = false;
             // The handler is attached before SelectedIndex is set below, so the initial selection
             // also runs it and sets the field states.
-            comboBox1.SelectionChanged += new SelectionChangedEventHandler(comboBox1_SelectionChanged);
+            comboBoxBackgroundType.SelectionChanged += new SelectionChangedEventHandler(comboBoxBackgroundType_SelectionChanged);
 
             
             mainWindow = window;
             if (mainWindow.backgroundImageSrc == null)
             {
                 this.backgroundColorRectangle.IsEnabled = true;
-                this.label4.IsEnabled = true;
-                this.label5.IsEnabled = false;
-                comboBox1.SelectedIndex = 0;
+                this.labelColor.IsEnabled = true;
+                this.labelImage.IsEnabled = false;
+                comboBoxBackgroundType.SelectedIndex = 0;
                 this.backgroundColorRectangle.Fill = mainWindow.backgroundBrush;
             }
             else if (mainWindow.backgroundImageSrc != null)
             {
                 this.backgroundColorRectangle.IsEnabled = false;
                 this.backgroundColorRectangle.Fill = new SolidColorBrush(Colors.White);
-                this.label4.IsEnabled = false;
-                this.label5.IsEnabled = true;
-                comboBox1.SelectedIndex = 1;
+                this.labelColor.IsEnabled = false;
+                this.labelImage.IsEnabled = true;
+                comboBoxBackgroundType.SelectedIndex = 1;
                 // The text is set after SelectedIndex. The handler clears the image text only for
                 // index 0, so it survives here.
                 this.textBoxImage.Text = mainWindow.backgroundImageSrc.ToString();
@@ -59,25 +59,25 @@ namespace Net.PelriNex
         /// <summary>
         /// Index 0 is Color and 1 is Image, following the item order in the XAML.
         /// </summary>
-        void comboBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        void comboBoxBackgroundType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (this.comboBox1.SelectedIndex == 0)
+            if (this.comboBoxBackgroundType.SelectedIndex == 0)
             {
-                this.label4.IsEnabled = true;
-                this.label5.IsEnabled = false;
+                this.labelColor.IsEnabled = true;
+                this.labelImage.IsEnabled = false;
                 backgroundColorRectangle.IsEnabled = true;
                 textBoxImage.IsEnabled = false;
                 // Only the shown path is cleared. isrc keeps any image chosen earlier.
                 textBoxImage.Text = "";
                 buttonImage.IsEnabled = false;
             }
-            else if (this.comboBox1.SelectedIndex == 1)
+            else if (this.comboBoxBackgroundType.SelectedIndex == 1)
             {
                 // Switching to image resets the swatch to white, so a colour picked earlier is
                 // gone if the user switches back.
                 backgroundColorRectangle.Fill = new SolidColorBrush(Colors.White);
-                this.label4.IsEnabled = false;
-                this.label5.IsEnabled = true;
+                this.labelColor.IsEnabled = false;
+                this.labelImage.IsEnabled = true;
                 backgroundColorRectangle.IsEnabled = false;
                 textBoxImage.IsEnabled = false;
                 buttonImage.IsEnabled = true;
@@ -98,7 +98,7 @@ namespace Net.PelriNex
         /// The size is applied only when both boxes hold numbers from 1 to 5000. Each failure shows
         /// its own message, so two can appear, and the dialog stays open.
         /// </summary>
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void buttonOK_Click(object sender, RoutedEventArgs e)
         {
             double src1;
             double src2;
@@ -130,12 +130,12 @@ namespace Net.PelriNex
                 mainWindow.projectcanvas.Header = "Canvas (" + mainWindow.CanvasPage.Width + "," + mainWindow.CanvasPage.Height + ")";
                 // Colour mode copies the swatch and clears the image. Image mode replaces the
                 // image only when a file was chosen, otherwise the previous background stays.
-                if (this.comboBox1.SelectedIndex == 0)
+                if (this.comboBoxBackgroundType.SelectedIndex == 0)
                 {
                     mainWindow.backgroundBrush = backgroundColorRectangle.Fill;
                     mainWindow.backgroundImageSrc = null;
                 }
-                else if (this.comboBox1.SelectedIndex == 1 && isrc != null)
+                else if (this.comboBoxBackgroundType.SelectedIndex == 1 && isrc != null)
                 {
                     mainWindow.backgroundImageSrc = isrc;
                 }
@@ -148,22 +148,22 @@ namespace Net.PelriNex
             }
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void buttonCancel_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
 
         private void buttonImage_Click(object sender, RoutedEventArgs e)
         {
-            OpenFileDialogAction tbao = new OpenFileDialogAction();
-            tbao.Execute();
+            OpenFileDialogAction openImageAction = new OpenFileDialogAction();
+            openImageAction.Execute();
             // The chosen source is held in isrc and reaches the window only on OK.
-            this.isrc = tbao.getImageSource();
+            this.isrc = openImageAction.getImageSource();
             // A cancelled dialog gives no source, and so an empty box.
-            this.textBoxImage.Text = tbao.getImageSource()?.ToString();
+            this.textBoxImage.Text = openImageAction.getImageSource()?.ToString();
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void buttonBackgroundColor_Click(object sender, RoutedEventArgs e)
         {
             ColorDialog dialog = new ColorDialog();
             dialog.Owner = this;

@@ -61,7 +61,7 @@ namespace Net.PelriNex
                     this.textBoxWidth.Text = ((TextBoxObject)mainWindow.selectedObject).Width.ToString();
                     this.textBoxHeight.Text = ((TextBoxObject)mainWindow.selectedObject).Height.ToString();
 
-                    this.groupBox2.IsEnabled = false;
+                    this.groupBoxStroke.IsEnabled = false;
                 }
                 else if (mainWindow.selectedObject.GetType().ToString().Equals("System.Windows.Shapes.Rectangle") || mainWindow.selectedObject.GetType().ToString().Equals("System.Windows.Shapes.Ellipse"))
                 {
@@ -77,14 +77,14 @@ namespace Net.PelriNex
                     // stroke.
                     this.strokeColorRectangle.Fill = ((System.Windows.Shapes.Shape)mainWindow.selectedObject).Stroke;
 
-                    this.groupBox2.IsEnabled = true;
+                    this.groupBoxStroke.IsEnabled = true;
                 }
                 else if (mainWindow.selectedObject.GetType().ToString().Equals("Net.PelriNex.Studio.ValueObjects.ImageObject"))
                 {
                     this.textBoxWidth.Text = ((ImageObject)mainWindow.selectedObject).Width.ToString();
                     this.textBoxHeight.Text = ((ImageObject)mainWindow.selectedObject).Height.ToString();
 
-                    this.groupBox2.IsEnabled = false;
+                    this.groupBoxStroke.IsEnabled = false;
                 }
             }
         }
@@ -201,7 +201,7 @@ namespace Net.PelriNex
         /// Picks the stroke colour, starting from the current stroke of a rectangle or ellipse and
         /// from black otherwise.
         /// </summary>
-        private void button4_Click(object sender, RoutedEventArgs e)
+        private void buttonStrokeColor_Click(object sender, RoutedEventArgs e)
         {
             ColorDialog dlg = new ColorDialog();
             if (mainWindow.selectedObject != null)
