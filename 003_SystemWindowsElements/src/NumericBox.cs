@@ -35,7 +35,7 @@ namespace System.Windows.Elements {
                 typeof(Boolean),
                 typeof(NumericBox),
                 new FrameworkPropertyMetadata(
-                    (Boolean)true,
+                    true,
                     OnIsNullAllowedChanged));
 
         public static readonly DependencyProperty IsIntegerModeProperty =
@@ -43,7 +43,7 @@ namespace System.Windows.Elements {
                 "IsIntegerMode",
                 typeof(Boolean),
                 typeof(NumericBox),
-                new FrameworkPropertyMetadata((Boolean)false, OnIsIntegerModeChanged));
+                new FrameworkPropertyMetadata(false, OnIsIntegerModeChanged));
 
         /// <summary>
         /// Defaults to 0, so negative entries are clamped up to 0 unless MinValue is lowered.
@@ -53,14 +53,14 @@ namespace System.Windows.Elements {
                 "MinValue",
                 typeof(Decimal),
                 typeof(NumericBox),
-                new FrameworkPropertyMetadata((Decimal)0, OnMinValueChanged, CoerceMinValue));
+                new FrameworkPropertyMetadata(0m, OnMinValueChanged, CoerceMinValue));
 
         public static readonly DependencyProperty MaxValueProperty =
             DependencyProperty.Register(
                 "MaxValue",
                 typeof(Decimal),
                 typeof(NumericBox),
-                new FrameworkPropertyMetadata((Decimal)Decimal.MaxValue, OnMaxValueChanged, CoerceMaxValue));
+                new FrameworkPropertyMetadata(Decimal.MaxValue, OnMaxValueChanged, CoerceMaxValue));
 
         public static readonly RoutedEvent InvalidEntryEvent =
             EventManager.RegisterRoutedEvent(
@@ -102,13 +102,13 @@ namespace System.Windows.Elements {
             if (String.IsNullOrEmpty(text)) {
                 canParse = true;
                 if (!this.IsNullAllowed) {
-                    value = new Decimal?((Decimal)0);
+                    value = 0m;
                 }
             }
             else if (text.Trim() == NumericBox.Minus) {
                 canParse = true;
                 if (!this.IsNullAllowed) {
-                    value = new Decimal?((Decimal)0);
+                    value = 0m;
                 }
             }
             else if (this.IsIntegerMode) {
@@ -123,7 +123,7 @@ namespace System.Windows.Elements {
                     out valuei);
 
                 if (canParse) {
-                    value = new Decimal?((Decimal)valuei);
+                    value = valuei;
                 }
             }
             else {
@@ -136,7 +136,7 @@ namespace System.Windows.Elements {
                     out valued);
 
                 if (canParse) {
-                    value = new Decimal?(valued);
+                    value = valued;
                 }
             }
 
@@ -359,7 +359,7 @@ namespace System.Windows.Elements {
             // Turning nulls off replaces an existing null with MinValue.
             if (!newValue) {
                 if (!numericBox.Value.HasValue) {
-                    numericBox.Value = new Decimal?(numericBox.MinValue);
+                    numericBox.Value = numericBox.MinValue;
                 }
             }
         }
