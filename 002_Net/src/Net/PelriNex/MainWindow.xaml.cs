@@ -89,9 +89,9 @@ namespace Net.PelriNex {
         private ContextMenu mainMenu;
 
         public int m_displayGrid, m_snapToGrid, m_snapSize;
-        private ZoomInAction zia;
-        private ZoomOutAction zoa;
-        private ZoomStandardAction zsa;
+        private ZoomInAction zoomInAction;
+        private ZoomOutAction zoomOutAction;
+        private ZoomStandardAction zoomStandardAction;
         public double zoomValue;
         public UIElement selectedObject;
         public int uniqueID = 0;
@@ -1940,21 +1940,21 @@ namespace Net.PelriNex {
                 string effectsName = (string)this._effectsName.SelectedValue;
                 TimeLineController previewController = new TimeLineController();
 
-                double temp_1, temp_2;
-                double.TryParse(this._starttimeEntry.Text, out temp_2);
+                double duration, startTime;
+                double.TryParse(this._starttimeEntry.Text, out startTime);
 
-                if (temp_2 < 1) {
+                if (startTime < 1) {
                     MessageBox.Show("The Start Frame must be at least 1", "Error");
 					return;
                 }
 
-                double.TryParse(this._durationEntry.Text, out temp_1);
-                if (temp_1 < 1) {
+                double.TryParse(this._durationEntry.Text, out duration);
+                if (duration < 1) {
                     MessageBox.Show("The Duration must be at least 1", "Error");
 					return;
                 }
 
-                previewController._previewDuration = temp_1;
+                previewController._previewDuration = duration;
 
                 if (effectsName == "SlideFromCurrentLocation") {
                     double p1, p2;
@@ -2586,7 +2586,7 @@ namespace Net.PelriNex {
         /// removes the '#' and the alpha byte, so "#FF336699" becomes "#336699", which parses as
         /// opaque. The Fill must therefore be a solid brush.
         /// </summary>
-        private void ObjectPropertiesCommand(object senderobj, ExecutedRoutedEventArgs e) {
+        private void FillColorCommand(object senderobj, ExecutedRoutedEventArgs e) {
             ColorDialog cpd = new ColorDialog();
 
             if (selectedObject != null) {
@@ -3139,24 +3139,24 @@ namespace Net.PelriNex {
         }
 
         private void ZoomInCommand(object senderobj, ExecutedRoutedEventArgs e) {
-            if (this.zia == null) {
-                this.zia = new ZoomInAction(this);
+            if (this.zoomInAction == null) {
+                this.zoomInAction = new ZoomInAction(this);
             }
-            this.zia.Execute();
+            this.zoomInAction.Execute();
         }
 
         private void ZoomOutCommand(object senderobj, ExecutedRoutedEventArgs e) {
-            if (this.zoa == null) {
-                this.zoa = new ZoomOutAction(this);
+            if (this.zoomOutAction == null) {
+                this.zoomOutAction = new ZoomOutAction(this);
             }
-            this.zoa.Execute();
+            this.zoomOutAction.Execute();
         }
 
         private void ZoomStandardCommand(object senderobj, ExecutedRoutedEventArgs e) {
-            if (this.zsa == null) {
-                this.zsa = new ZoomStandardAction(this);
+            if (this.zoomStandardAction == null) {
+                this.zoomStandardAction = new ZoomStandardAction(this);
             }
-            this.zsa.Execute();
+            this.zoomStandardAction.Execute();
         }
 
         /// <summary>
